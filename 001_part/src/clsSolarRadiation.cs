@@ -1,0 +1,235 @@
+using System;
+using System.Web;
+using Microsoft.Research.Science.Data;
+using Microsoft.Research.Science.Data.Imperative;
+using System.IO;
+
+
+/// <summary>
+/// Summary description for clsSolarRadiation
+/// </summary>
+public static class clsSolarRadiation
+{
+    public static double GetSolarRadiation(string slatitude, string slongitude, int LastDay)
+    {
+        double dblDailyExposure = 0;
+        int IntI = 0;
+        try
+        {
+            int intValue = 0;
+          
+            if (LastDay < 0)
+            {
+                intValue = LastDay;
+               
+            }
+
+            //  latitude = -43.95
+            int lat = 679 - Convert.ToInt32(Math.Round(((Math.Abs(-43.95 - Convert.ToDouble(slatitude))) / 0.05), 2));
+          
+            //  longitude = 112.05
+            int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
+            
+  string fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_dailyExposure.nc";
+            
+            if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+            {
+                while (IntI < 5)
+                {
+                    if (intValue == 0)
+                    {
+                        intValue = -1;
+                    }
+                    fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_dailyExposure.nc";
+
+                    if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+                    {
+                        break;
+                    }
+                    else
+                    {
+                        IntI = IntI + 1;
+                        intValue = intValue + -1;
+                    }
+                }
+            }
+            else
+            {
+                intValue = intValue + -1;
+            }
+
+            FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
+            if (info.Length < 4000000)
+            {                
+               dblDailyExposure = clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
+            }
+
+            DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
+            Variable DailyExposure = Data.Variables[0];
+            Array DailyExposureData = DailyExposure.GetData();
+
+            dblDailyExposure = (double)DailyExposureData.GetValue(lat, lon);
+
+            if (dblDailyExposure <= 0)
+            {
+                dblDailyExposure = (double)DailyExposureData.GetValue(lat + 1, lon);
+            }
+
+            if (dblDailyExposure <= 0)
+            {
+                dblDailyExposure = (double)DailyExposureData.GetValue(lat, lon + 1);
+            }
+
+            if (dblDailyExposure <= 0)
+            {
+                dblDailyExposure = (double)DailyExposureData.GetValue(lat - 1, lon);
+            }
+
+            if (dblDailyExposure <= 0)
+            {
+                dblDailyExposure = (double)DailyExposureData.GetValue(lat, lon - 1);
+            }
+
+            if (dblDailyExposure <= 0 && IntI < 5)
+            {
+                dblDailyExposure = clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
+            }
+        }
+        catch
+        {
+            
+            return dblDailyExposure;
+          
+           
+        }
+        return dblDailyExposure;
+    }
+
+    public static double GetMinTemp(string slatitude, string slongitude, int LastDay)
+    {
+        double dblDailyExposure = 0;
+        int IntI = 0;
+        int intValue = 0;
+
+        if (LastDay < 0)
+        {
+            intValue = LastDay;
+
+        }
+
+        //  latitude = -43.95
+        int lat = 679 - Convert.ToInt32(Math.Round(((Math.Abs(-43.95 - Convert.ToDouble(slatitude))) / 0.05), 2));
+
+        //  longitude = 112.05
+        int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
+     
+  string fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+
+        if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+        {
+            while (IntI < 5)
+            {
+                if (intValue == 0)
+                {
+                    intValue = -1;
+                }
+                fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+
+                if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+                {
+                    break;
+                }
+                else
+                {
+                    IntI = IntI + 1;
+                    intValue = intValue + -1;
+                }
+            }
+        }
+        else
+        {
+            intValue = intValue + -1;
+        }
+
+        FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
+        if (info.Length < 700000)
+        {
+            dblDailyExposure = clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
+        }
+
+        DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
+        Variable DailyExposure = Data.Variables[1];
+        Array DailyExposureData = DailyExposure.GetData();
+
+        dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
+        if (dblDailyExposure < 0 && IntI < 5)
+        {
+            dblDailyExposure = clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
+        }
+        return dblDailyExposure;
+    }
+
+    public static double GetMaxTemp(string slatitude, string slongitude, int LastDay)
+    {
+        double dblDailyExposure = 0;
+        int IntI = 0;
+        int intValue = 0;
+
+        if (LastDay < 0)
+        {
+            intValue = LastDay;
+
+        }
+
+        //  latitude = -43.95
+        int lat = 679 - Convert.ToInt32(Math.Round(((Math.Abs(-43.95 - Convert.ToDouble(slatitude))) / 0.05), 2));
+
+        //  longitude = 112.05
+        int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
+
+  string fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+
+        if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+        {
+            while (IntI < 5)
+            {
+                if (intValue == 0)
+                {
+                    intValue = -1;
+                }
+                fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+
+                if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
+                {
+                    break;
+                }
+                else
+                {
+                    IntI = IntI + 1;
+                    intValue = intValue + -1;
+                }
+            }
+        }
+        else
+        {
+            intValue = intValue + -1;
+        }
+
+        FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
+        if (info.Length < 700000)
+        {
+            dblDailyExposure = clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
+        }
+
+        DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
+        Variable DailyExposure = Data.Variables[1];
+        Array DailyExposureData = DailyExposure.GetData();
+
+        dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
+        if (dblDailyExposure < 0 && IntI < 5)
+        {
+            dblDailyExposure = clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
+        }
+        return dblDailyExposure;
+    }
+} 
