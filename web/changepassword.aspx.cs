@@ -1,4 +1,3 @@
-using QuaneNo.Data;
 using System;
 using System.Web;
 using System.Web.Security;

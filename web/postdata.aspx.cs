@@ -319,6 +319,14 @@ public class Loc
     public double lat { get; set; }
 }
 
+public class Period
+{
+    public double maxTempC { get; set; }
+    public double humidity { get; set; }
+    public double pressureMB { get; set; }
+    public double pop { get; set; }
+}
+
 public class Profile
 {
     public string tz { get; set; }

@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Stops what start.sh started, by the process ids it wrote in data/run.
+ROOT=$(cd "$(dirname "$0")" && pwd)
+DATA="$ROOT/data"
+[ -f "$DATA/run/nginx.pid" ] && nginx -p "$DATA/" -c "$ROOT/nginx.conf" -s stop 2>/dev/null
+for name in fastcgi weather sqlserver; do
+  if [ -f "$DATA/run/$name.pid" ]; then
+    pid=$(cat "$DATA/run/$name.pid")
+    pkill -P "$pid" 2>/dev/null; kill "$pid" 2>/dev/null
+    rm -f "$DATA/run/$name.pid"
+  fi
+done
+if [ -f "$DATA/pg/postmaster.pid" ]; then
+  if [ "$(id -u)" = 0 ]; then su postgres -s /bin/bash -c "/usr/lib/postgresql/15/bin/pg_ctl -D '$DATA/pg' -m fast -w stop" >/dev/null
+  else /usr/lib/postgresql/15/bin/pg_ctl -D "$DATA/pg" -m fast -w stop >/dev/null; fi
+fi
+exit 0
