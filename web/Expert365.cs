@@ -31,7 +31,7 @@ public class Expert365 : System.Web.Services.WebService
         {
             return "User password required";
         }
-        dt = FunciotnClassObj.GetData("SELECT User_Name,CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('YOUR_PASSPHRASE',User_Pwd)) Password From User_Master WHERE User_Name='" + userName.Replace("'", "''") + "'");
+        dt = FunciotnClassObj.GetData("SELECT User_Name,CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('PASSPHRASE_PLACEHOLDER',User_Pwd)) Password From User_Master WHERE User_Name='" + userName.Replace("'", "''") + "'");
         if (dt.Rows.Count > 0)
         {
             if (dt.Rows[0]["Password"].ToString() != UserPwd)
@@ -51,7 +51,7 @@ public class Expert365 : System.Web.Services.WebService
     public string ForgotPassword(string userName)
     {
       
-        dt = FunciotnClassObj.GetData("SELECT User_Name,CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('YOUR_PASSPHRASE',User_Pwd)) Password From User_Master WHERE User_Name='" + userName.Replace("'", "''") + "'");
+        dt = FunciotnClassObj.GetData("SELECT User_Name,CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('PASSPHRASE_PLACEHOLDER',User_Pwd)) Password From User_Master WHERE User_Name='" + userName.Replace("'", "''") + "'");
         if (dt.Rows.Count > 0)
         {
           

@@ -47,7 +47,7 @@ public partial class UserMaster : MyDataPage
                 FunctionClassObj.SelectValue(ref Client, dtMain.Rows[0]["Client_Id"].ToString());
                 Email_Id.Text = dtMain.Rows[0]["Email_Id"].ToString();
                 Contact_No.Text = dtMain.Rows[0]["Contact_No"].ToString();
-                TxtPwd.Text = FunctionClassObj.ExecuteScalarString("SELECT CONVERT(VARCHAR,DECRYPTBYPASSPHRASE('your-passphrase',user_pwd)) FROM User_Master WHERE User_Id="+lblUniqueId.Text);
+                TxtPwd.Text = FunctionClassObj.ExecuteScalarString("SELECT CONVERT(VARCHAR,DECRYPTBYPASSPHRASE('PASSPHRASE_PLACEHOLDER',user_pwd)) FROM User_Master WHERE User_Id="+lblUniqueId.Text);
                 
                 UserRights();
                 FunctionClassObj.BindListBox(ref User_Group, "Select Group_ID,Group_Name FROM Group_Master Where GroupISActive=1 AND Client_Id=" + Client.SelectedValue + " ORDER BY Group_Name");
@@ -189,12 +189,12 @@ public partial class UserMaster : MyDataPage
 
                 if (lblMode.Text == "Add")
                 {
-                    lblUniqueId.Text = FunctionClassObj.ExecuteScalarString("INSERT INTO " + TableName + " (User_Name,User_Pwd,Email_Id,Contact_No,Created_Date,Client_Id,UserIsActive) Values('" + User_Name.Text.Replace("'", "").Trim() + "',EncryptByPassPhrase('your-passphrase','" + TxtPwd.Text.Trim().Replace("'", "''") + "'),'" + Email_Id.Text.Replace("'", "''").Trim() + "','" + Contact_No.Text.Replace("'", "''").Trim() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Client.SelectedValue + "','"+UserIsActive.SelectedValue+"');SELECT SCOPE_IDENTITY()");
+                    lblUniqueId.Text = FunctionClassObj.ExecuteScalarString("INSERT INTO " + TableName + " (User_Name,User_Pwd,Email_Id,Contact_No,Created_Date,Client_Id,UserIsActive) Values('" + User_Name.Text.Replace("'", "").Trim() + "',EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','" + TxtPwd.Text.Trim().Replace("'", "''") + "'),'" + Email_Id.Text.Replace("'", "''").Trim() + "','" + Contact_No.Text.Replace("'", "''").Trim() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Client.SelectedValue + "','"+UserIsActive.SelectedValue+"');SELECT SCOPE_IDENTITY()");
                     AddUserLog("User Name " + User_Name.Text + " Added.");
                 }
                 else
                 {
-                    FunctionClassObj.ExecuteCommand("UPDATE " + TableName + " SET User_Name = '" + User_Name.Text.Replace("'", "").Trim() + "',Email_Id='" + Email_Id.Text.Replace("'", "''").Trim() + "',Contact_No='" + Contact_No.Text.Replace("'", "''").Trim() + "',User_Pwd=EncryptByPassPhrase('your-passphrase','" + TxtPwd.Text.Replace("'", "''").Trim() + "'),Client_ID='" + Client.SelectedValue + "',UserIsActive='" + UserIsActive.SelectedValue + "' WHERE User_Id = '" + lblUniqueId.Text + "'");
+                    FunctionClassObj.ExecuteCommand("UPDATE " + TableName + " SET User_Name = '" + User_Name.Text.Replace("'", "").Trim() + "',Email_Id='" + Email_Id.Text.Replace("'", "''").Trim() + "',Contact_No='" + Contact_No.Text.Replace("'", "''").Trim() + "',User_Pwd=EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','" + TxtPwd.Text.Replace("'", "''").Trim() + "'),Client_ID='" + Client.SelectedValue + "',UserIsActive='" + UserIsActive.SelectedValue + "' WHERE User_Id = '" + lblUniqueId.Text + "'");
                     AddUserLog("User Name " + User_Name.Text + " Saved.");
                 }
 
@@ -652,7 +652,7 @@ public partial class UserMaster : MyDataPage
 
     protected void Unnamed1_Click(object sender, EventArgs e)
     {
-        FunctionClassObj.ExecuteCommand("Update User_Master Set User_Pwd = EncryptByPassPhrase('your-passphrase','"+ User_Name.Text.Trim().Replace("'","''") +"') WHERE User_ID="+ FunctionClassObj.StringToInt(lblUniqueId.Text));
+        FunctionClassObj.ExecuteCommand("Update User_Master Set User_Pwd = EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','"+ User_Name.Text.Trim().Replace("'","''") +"') WHERE User_ID="+ FunctionClassObj.StringToInt(lblUniqueId.Text));
         Master.DisplayMessage("Password reset sucessfully !");
     }
 

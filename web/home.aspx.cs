@@ -27,7 +27,7 @@ public class Home : MyDataPage, System.Web.SessionState.IRequiresSessionState
         {
             // Passing false does not end the response, so the return is what keeps the queries
             // from running without a session.
-            Response.Redirect("login.aspx", false);
+            Response.Redirect("Login.aspx", false);
             return;
         }
 
