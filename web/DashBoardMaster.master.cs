@@ -74,8 +74,9 @@ public partial class DashBoardMaster : System.Web.UI.MasterPage
             ddlForms.DataBind();
         }
         // This overwrites the text of the selected item, by default the first, with the page
-        // title; if the list is empty SelectedItem is null and this throws.
-        ddlForms.SelectedItem.Text = lblPageName.Text;
+        // title; an empty list has no selected item and is left as it is.
+        if (ddlForms.SelectedItem != null)
+            ddlForms.SelectedItem.Text = lblPageName.Text;
         rptLeftMenu.DataSource = dtTemp;
         rptLeftMenu.DataBind();
     }

@@ -33,12 +33,9 @@ public class Home : MyDataPage, System.Web.SessionState.IRequiresSessionState
 
         if (!IsPostBack)
         {
-            // For user "1" the Clients label keeps its markup text.
-            if (Session["UserId"].ToString() != "1")
-            {
-                Clients.Text = FunctionClassObj.ExecuteScalarString
-                ("Select Count(*) FROM Client_Master --WHERE ClientIsActive=1");
-            }
+            // Every client is counted, for user "1" too (the filter after -- is an SQL comment).
+            Clients.Text = FunctionClassObj.ExecuteScalarString
+            ("Select Count(*) FROM Client_Master --WHERE ClientIsActive=1");
 
             // The filter after -- is an SQL comment, so every row is counted, active or not.
             Sites.Text = FunctionClassObj.ExecuteScalarString
