@@ -66,6 +66,16 @@ public sealed class SiteFixture : IDisposable
         return command.ExecuteScalar();
     }
 
+    /// <summary>Adds an active user with a password the site can read, and the given rights (form id to open/insert); returns the user id.</summary>
+    public static int CreateUser(string name, string password, params (int form, bool open, bool insert)[] rights)
+    {
+        int id = Convert.ToInt32(Sql("INSERT INTO user_master (user_name, user_pwd, client_id, userisactive, email_id) VALUES ('" + name +
+            "', encryptbypassphrase('PASSPHRASE_PLACEHOLDER', '" + password + "'), 0, true, '') RETURNING user_id"));
+        foreach (var right in rights)
+            Sql($"INSERT INTO rights_master VALUES ({right.form}, {id}, {right.open}, {right.insert}, false, false)");
+        return id;
+    }
+
     public void Dispose()
     {
         if (started)
