@@ -103,9 +103,12 @@ public sealed class Browser
         client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36");
     }
 
-    public string Get(string path)
+    public string Get(string path, string referrer = null)
     {
-        return Keep(client.GetAsync(path).Result);
+        var request = new HttpRequestMessage(HttpMethod.Get, path);
+        if (referrer != null)
+            request.Headers.Referrer = new Uri(referrer);
+        return Keep(client.SendAsync(request).Result);
     }
 
     public string Post(string path, IEnumerable<KeyValuePair<string, string>> fields)
