@@ -21,14 +21,18 @@ wait_port() { # port, name
 
 as_postgres() { if [ "$(id -u)" = 0 ]; then su postgres -s /bin/bash -c "$1"; else bash -c "$1"; fi; }
 
-# PostgreSQL 15 with its own data folder.
-if [ ! -f "$DATA/pg/PG_VERSION" ]; then
-  mkdir -p "$DATA/pg"
-  [ "$(id -u)" = 0 ] && chown postgres "$DATA/pg" "$DATA/logs"
-  as_postgres "$PG_BIN/initdb -D '$DATA/pg' -U postgres --auth=trust -E UTF8 >/dev/null"
+# PostgreSQL 15 with its own data folder (in /tmp when the postgres user can't reach data/).
+PGDATA_DIR="$DATA/pg"
+if [ "$(id -u)" = 0 ] && ! su postgres -s /bin/bash -c "test -x '$DATA'"; then
+  PGDATA_DIR="/tmp/irrigation-pg-$(echo "$ROOT" | md5sum | cut -c1-8)"
 fi
-[ "$(id -u)" = 0 ] && chown postgres "$DATA/logs"
-as_postgres "$PG_BIN/pg_ctl -D '$DATA/pg' -l '$DATA/logs/postgres.log' -o \"-p 5433 -k /tmp -c listen_addresses=127.0.0.1\" -w start >/dev/null"
+echo "$PGDATA_DIR" > "$DATA/run/pgdata"
+if [ ! -f "$PGDATA_DIR/PG_VERSION" ]; then
+  mkdir -p "$PGDATA_DIR"
+  [ "$(id -u)" = 0 ] && chown postgres "$PGDATA_DIR"
+  as_postgres "$PG_BIN/initdb -D '$PGDATA_DIR' -U postgres --auth=trust -E UTF8 >/dev/null"
+fi
+as_postgres "$PG_BIN/pg_ctl -D '$PGDATA_DIR' -l '$PGDATA_DIR/server.log' -o \"-p 5433 -k /tmp -c listen_addresses=127.0.0.1\" -w start >/dev/null"
 as_postgres "$PG_BIN/psql -h 127.0.0.1 -p 5433 -U postgres -tAc \"SELECT 1 FROM pg_database WHERE datname='irrigation'\" | grep -q 1 || $PG_BIN/createdb -h 127.0.0.1 -p 5433 -U postgres irrigation"
 
 start_bg() { # name, command...
@@ -43,7 +47,16 @@ wait_port 1433 "SQL Server stand-in"
 start_bg weather dotnet "$ROOT/stubs/Weather/bin/Debug/net10.0/Weather.dll" --port 8090 \
   --data "${WEATHER_DATA:-$ROOT/stubs/Weather/forecasts.csv}"
 wait_port 8090 "weather stand-in"
-start_bg fastcgi ${SITE_CLOCK:+faketime "$SITE_CLOCK"} fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000
+# The site's clock (postdata.aspx reads it): SITE_CLOCK fixes it for the whole run through faketime; otherwise
+# the site runs under libfaketime reading data/run/site-clock (absent or empty: real time; else an offset such as
+# "-3600" seconds or "-2d", re-read every second), so tests can move the clock without a restart.
+rm -f "$DATA/run/site-clock"
+CLOCK=(env)
+FAKELIB=$(ls /usr/lib/*/faketime/libfaketime.so.1 2>/dev/null | head -n 1 || true)
+if [ -n "${SITE_CLOCK:-}" ]; then CLOCK=(faketime "$SITE_CLOCK")
+elif [ -n "$FAKELIB" ]; then CLOCK=(env LD_PRELOAD="$FAKELIB" FAKETIME_TIMESTAMP_FILE="$DATA/run/site-clock"
+  FAKETIME_CACHE_DURATION=1 FAKETIME_DONT_FAKE_MONOTONIC=1 NO_FAKE_STAT=1); fi
+start_bg fastcgi "${CLOCK[@]}" fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000
 wait_port 9000 "fastcgi-mono-server4"
 nginx -p "$DATA/" -c "$ROOT/nginx.conf"
 wait_port 8080 nginx

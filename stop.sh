@@ -10,8 +10,9 @@ for name in fastcgi weather sqlserver; do
     rm -f "$DATA/run/$name.pid"
   fi
 done
-if [ -f "$DATA/pg/postmaster.pid" ]; then
-  if [ "$(id -u)" = 0 ]; then su postgres -s /bin/bash -c "/usr/lib/postgresql/15/bin/pg_ctl -D '$DATA/pg' -m fast -w stop" >/dev/null
-  else /usr/lib/postgresql/15/bin/pg_ctl -D "$DATA/pg" -m fast -w stop >/dev/null; fi
+PGDATA_DIR=$(cat "$DATA/run/pgdata" 2>/dev/null || echo "$DATA/pg")
+if [ -f "$PGDATA_DIR/postmaster.pid" ]; then
+  if [ "$(id -u)" = 0 ]; then su postgres -s /bin/bash -c "/usr/lib/postgresql/15/bin/pg_ctl -D '$PGDATA_DIR' -m fast -w stop" >/dev/null
+  else /usr/lib/postgresql/15/bin/pg_ctl -D "$PGDATA_DIR" -m fast -w stop >/dev/null; fi
 fi
 exit 0
