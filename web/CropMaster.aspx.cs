@@ -135,6 +135,7 @@ public class CropMaster : MyDataPage, IRequiresSessionState
     {
         lblUniqueId.Text = Crop_Name.Text = string.Empty;
         TabContainer1.ActiveTabIndex = 0;
+        lblMode.Text = "Add";
     }
     public override void MyRefresh(string command)
     {
@@ -178,7 +179,7 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                     base.MyRefresh("Delete");
 
                     Master.DisplayMessage("Record deleted sucessfully!!");
-                    base.AddUserLog("Irrigation Type " + Crop_Name.Text + " Deleted.");
+                    base.AddUserLog("Crop " + Crop_Name.Text + " Deleted.");
                     if (dtMain.Rows.Count == 0)
                     {
                         lblMode.Text = "";
@@ -199,12 +200,12 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                         {
                             lblUniqueId.Text = FunctionClassObj.ExecuteScalarString("INSERT INTO " + TableName + " (Crop_Name,Initial_Groth_Phase,Middle_Groth_Phase,Mature_Groth_Phase,Maximum_Lifecycle,Initial_Root_Depth,Middle_Root_Depth,Mature_Root_Depth,Initial_Crop_Coefficient,Middle_Crop_Coefficient,Mature_Crop_Coefficient,Depletion_Factor,Effictiv_Area) " +
                                 "Values('" + Crop_Name.Text.Replace("'", "").Trim() + "'," + FunctionClassObj.StringToDecimal(Initial_Groth_Phase.Text) + "," + FunctionClassObj.StringToDecimal(Middle_Groth_Phase.Text) + "," + FunctionClassObj.StringToDecimal(Mature_Groth_Phase.Text) + "," + FunctionClassObj.StringToDecimal(Maximum_Lifecycle.Text) + "," + FunctionClassObj.StringToDecimal(Initial_Root_Depth.Text) + "," + FunctionClassObj.StringToDecimal(Middle_Root_Depth.Text) + "," + FunctionClassObj.StringToDecimal(Mature_Root_Depth.Text) + "," + FunctionClassObj.StringToDecimal(Initial_Crop_Coefficient.Text) + "," + FunctionClassObj.StringToDecimal(Middle_Crop_Coefficient.Text) + "," + FunctionClassObj.StringToDecimal(Mature_Crop_Coefficient.Text) + "," + FunctionClassObj.StringToDecimal(Depletion_Factor.Text) + "," + FunctionClassObj.StringToDecimal(Effictiv_Area.Text) + ");SELECT SCOPE_IDENTITY()");
-                            base.AddUserLog("Irrigation Type " + Crop_Name.Text + " Added.");
+                            base.AddUserLog("Crop " + Crop_Name.Text + " Added.");
                         }
                         else
                         {
                             FunctionClassObj.ExecuteCommand("UPDATE " + TableName + " SET Crop_Name = '" + Crop_Name.Text.Replace("'", "").Trim() + "',Initial_Groth_Phase=" + FunctionClassObj.StringToDecimal(Initial_Groth_Phase.Text) + ",Middle_Groth_Phase=" + FunctionClassObj.StringToDecimal(Middle_Groth_Phase.Text) + ",Mature_Groth_Phase=" + FunctionClassObj.StringToDecimal(Mature_Groth_Phase.Text) + ",Maximum_Lifecycle=" + FunctionClassObj.StringToDecimal(Maximum_Lifecycle.Text) + ",Initial_Root_Depth=" + FunctionClassObj.StringToDecimal(Initial_Root_Depth.Text) + ",Middle_Root_Depth=" + FunctionClassObj.StringToDecimal(Middle_Root_Depth.Text) + ",Mature_Root_Depth=" + FunctionClassObj.StringToDecimal(Mature_Root_Depth.Text) + ",Initial_Crop_Coefficient=" + FunctionClassObj.StringToDecimal(Initial_Crop_Coefficient.Text) + ",Middle_Crop_Coefficient=" + FunctionClassObj.StringToDecimal(Middle_Crop_Coefficient.Text) + ",Mature_Crop_Coefficient=" + FunctionClassObj.StringToDecimal(Mature_Crop_Coefficient.Text) + ",Depletion_Factor=" + FunctionClassObj.StringToDecimal(Depletion_Factor.Text) + ",Effictiv_Area=" + FunctionClassObj.StringToDecimal(Effictiv_Area.Text) + " WHERE Crop_Id = '" + lblUniqueId.Text + "'");
-                            base.AddUserLog("Irrigation Type " + Crop_Name.Text + " Saved.");
+                            base.AddUserLog("Crop " + Crop_Name.Text + " Saved.");
                         }
                         Master.DisplayMessage("Record saved sucessfully!!");
                         currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Crop_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");

@@ -61,6 +61,7 @@ public partial class IrrigationTypeMaster : MyDataPage
         lblUniqueId.Text = Irrigation_Type.Text = string.Empty;
         Output_Holes.SelectedIndex = 0;
         TabContainer1.ActiveTabIndex = 0;
+        lblMode.Text = "Add";
 
     }
 

@@ -248,6 +248,8 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 Master.DisplayMessage("Record saved sucessfully!!");
                 currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName +" WHERE site_Id = '" + lblUniqueId.Text.Trim().Replace("'","") + "'");
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
+                // The saved row's own row version: the next Save edits this row (after an Add it still held the row shown before).
+                lblRowId.Text = FunctionClassObj.GetData("SELECT CONVERT(int, time_stamp) FROM Site_Master WHERE Site_Id = @id", new System.Data.SqlClient.SqlParameter("@id", FunctionClassObj.StringToInt(lblUniqueId.Text))).Rows[0][0].ToString();
                 lblMode.Text = "Edit";
                 TabContainer1.ActiveTabIndex = 1;
                 break;

@@ -208,6 +208,8 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                 Master.DisplayMessage("Record saved sucessfully!!");
                 currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE  Field_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
+                // The saved row's own row version: the next Save edits this row (after an Add it still held the row shown before).
+                lblRowId.Text = FunctionClassObj.GetData("SELECT CONVERT(int, time_stamp) FROM Field_Master WHERE Field_Id = @id", new SqlParameter("@id", FunctionClassObj.StringToInt(lblUniqueId.Text))).Rows[0][0].ToString();
                 lblMode.Text = "Edit";
                 searchRecords();
                 break;

@@ -78,7 +78,8 @@ public static class Tokenizer
             }
             if (c == '[')
             {
-                tokens.Add(new Token(TokenKind.Quoted, ReadQuoted(sql, ref i, ']')));
+                // SQL Server drops trailing spaces of a bracketed name: [Soil Type ] is "Soil Type".
+                tokens.Add(new Token(TokenKind.Quoted, ReadQuoted(sql, ref i, ']').TrimEnd(' ')));
                 continue;
             }
             if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))

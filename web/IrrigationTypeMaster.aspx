@@ -1,0 +1,111 @@
+<%@ Page Language="C#" MasterPageFile="~/Masterpage.master" AutoEventWireup="true" Inherits="IrrigationTypeMaster" %>
+
+<asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <asp:UpdatePanel ID="UpdatePanel1" runat="server">
+        <ContentTemplate>
+            <div class="toolbar">
+                <asp:ImageButton ID="imgBtnAdd" runat="server" AlternateText="Add" ToolTip="Add" CausesValidation="false" OnClick="imgBtnAdd_Click" />
+                <asp:ImageButton ID="imgBtnSave" runat="server" AlternateText="Save" ToolTip="Save" ValidationGroup="entry" OnClick="imgBtnSave_Click" />
+                <asp:ImageButton ID="imgBtnDelete" runat="server" AlternateText="Delete" ToolTip="Delete" CausesValidation="false" OnClick="imgBtnDelete_Click" OnClientClick="return confirm('Delete this record?');" />
+                <asp:ImageButton ID="imgBtnCancel" runat="server" AlternateText="Cancel" ToolTip="Cancel" CausesValidation="false" OnClick="imgBtnCancel_Click" />
+                <asp:ImageButton ID="imgBtnFirst" runat="server" AlternateText="First" ToolTip="First" CausesValidation="false" OnClick="imgBtnFirst_Click" />
+                <asp:ImageButton ID="imgBtnPrevious" runat="server" AlternateText="Previous" ToolTip="Previous" CausesValidation="false" OnClick="imgBtnPrevious_Click" />
+                <asp:ImageButton ID="imgBtnNext" runat="server" AlternateText="Next" ToolTip="Next" CausesValidation="false" OnClick="imgBtnNext_Click" />
+                <asp:ImageButton ID="imgBtnLast" runat="server" AlternateText="Last" ToolTip="Last" CausesValidation="false" OnClick="imgBtnLast_Click" />
+                <asp:ImageButton ID="ImageButton1" runat="server" AlternateText="Search" ToolTip="Show/hide search" CausesValidation="false" OnClientClick="return false;" />
+            </div>
+            <asp:Panel ID="Panel2" runat="server" CssClass="search">
+                Search
+                <asp:DropDownList ID="ddSearch" runat="server">
+                    <asp:ListItem Value="--Select--">--Select--</asp:ListItem>
+                    <asp:ListItem Value="sIrrigation_Type">Irrigation Type</asp:ListItem>
+                    <asp:ListItem Value="nOutput_Holes">Output Holes</asp:ListItem>
+                </asp:DropDownList>
+                <asp:DropDownList ID="Search_Opr1" runat="server">
+                    <asp:ListItem>Start With</asp:ListItem>
+                    <asp:ListItem>End With</asp:ListItem>
+                    <asp:ListItem>Like</asp:ListItem>
+                    <asp:ListItem>=</asp:ListItem>
+                    <asp:ListItem Value="&gt;">&gt;</asp:ListItem>
+                    <asp:ListItem Value="&lt;">&lt;</asp:ListItem>
+                </asp:DropDownList>
+                <asp:TextBox ID="txtSearch" runat="server" />
+                <asp:RadioButtonList ID="RadioButtonList1" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow">
+                    <asp:ListItem Value=" AND " Selected="True">AND</asp:ListItem>
+                    <asp:ListItem Value=" OR ">OR</asp:ListItem>
+                </asp:RadioButtonList>
+                <asp:DropDownList ID="ddSearch1" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddSearch1_SelectedIndexChanged">
+                    <asp:ListItem Value="--Select--">--Select--</asp:ListItem>
+                    <asp:ListItem Value="sIrrigation_Type">Irrigation Type</asp:ListItem>
+                    <asp:ListItem Value="nOutput_Holes">Output Holes</asp:ListItem>
+                </asp:DropDownList>
+                <asp:DropDownList ID="Search_Opr2" runat="server">
+                    <asp:ListItem>Start With</asp:ListItem>
+                    <asp:ListItem>End With</asp:ListItem>
+                    <asp:ListItem>Like</asp:ListItem>
+                    <asp:ListItem>=</asp:ListItem>
+                    <asp:ListItem Value="&gt;">&gt;</asp:ListItem>
+                    <asp:ListItem Value="&lt;">&lt;</asp:ListItem>
+                </asp:DropDownList>
+                <asp:TextBox ID="txtSearch1" runat="server" />
+                <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="txtSearch1" ErrorMessage="Second search value required" Display="Dynamic" Enabled="false" ValidationGroup="search" />
+                <asp:Button ID="BtnSearch" runat="server" Text="Search" ValidationGroup="search" OnClick="BtnSearch_Click" />
+            </asp:Panel>
+            <ajaxToolkit:CollapsiblePanelExtender ID="CollapsiblePanelExtender1" runat="server" TargetControlID="Panel2" CollapseControlID="ImageButton1" ExpandControlID="ImageButton1" />
+        </ContentTemplate>
+    </asp:UpdatePanel>
+    <asp:UpdatePanel ID="UpdatePanel2" runat="server">
+        <ContentTemplate>
+            <ajaxToolkit:TabContainer ID="TabContainer1" runat="server" ActiveTabIndex="0" AutoPostBack="true" OnActiveTabChanged="TabContainer1_ActiveTabChanged">
+                <ajaxToolkit:TabPanel ID="TabPanel1" runat="server" HeaderText="Irrigation Type">
+                    <ContentTemplate>
+                        <asp:Label ID="lblUniqueId" runat="server" Style="display:none" />
+                        <table class="entry">
+                            <tr><td>Irrigation Type</td><td><asp:TextBox ID="Irrigation_Type" runat="server" MaxLength="100" /></td></tr>
+                            <tr><td>Output Holes</td><td>
+                                <asp:DropDownList ID="Output_Holes" runat="server">
+                                    <asp:ListItem Value="0">--Select--</asp:ListItem>
+                                    <asp:ListItem>1</asp:ListItem>
+                                    <asp:ListItem>2</asp:ListItem>
+                                    <asp:ListItem>3</asp:ListItem>
+                                    <asp:ListItem>4</asp:ListItem>
+                                    <asp:ListItem>5</asp:ListItem>
+                                    <asp:ListItem>6</asp:ListItem>
+                                    <asp:ListItem>7</asp:ListItem>
+                                    <asp:ListItem>8</asp:ListItem>
+                                    <asp:ListItem>9</asp:ListItem>
+                                    <asp:ListItem>10</asp:ListItem>
+                                </asp:DropDownList>
+                            </td></tr>
+                        </table>
+                    </ContentTemplate>
+                </ajaxToolkit:TabPanel>
+                <ajaxToolkit:TabPanel ID="TabPanel2" runat="server" HeaderText="Search">
+                    <ContentTemplate>
+                        <div class="print">
+                            <asp:ImageButton ID="printButton" runat="server" AlternateText="Print" ToolTip="Print" CausesValidation="false" OnClick="printButton_Click" />
+                            <asp:ImageButton ID="printExcel" runat="server" AlternateText="Excel" ToolTip="Export to Excel" CausesValidation="false" OnClick="printExcel_Click" />
+                            <asp:ImageButton ID="printWord" runat="server" AlternateText="Word" ToolTip="Export to Word" CausesValidation="false" OnClick="printWord_Click" />
+                        </div>
+                        <asp:DataGrid ID="dgvSearchGrid" runat="server" AutoGenerateColumns="true" OnItemCommand="dgvSearchGrid_ItemCommand" OnItemDataBound="dgvSearchGrid_ItemDataBound">
+                            <Columns>
+                                <asp:ButtonColumn CommandName="Edit" Text="Edit" ButtonType="LinkButton" CausesValidation="false" />
+                            </Columns>
+                        </asp:DataGrid>
+                    </ContentTemplate>
+                </ajaxToolkit:TabPanel>
+            </ajaxToolkit:TabContainer>
+            <div class="position">
+                Record <asp:Label ID="lblCurrentPosition" runat="server" Text="0" />
+                <asp:Label ID="lblRowId" runat="server" Text="0" Style="display:none" />
+                <asp:Label ID="lblMode" runat="server" Style="display:none" />
+                <asp:Label ID="lblAddRight" runat="server" Style="display:none" />
+                <asp:Label ID="lblEditRight" runat="server" Style="display:none" />
+                <asp:Label ID="lblDelRight" runat="server" Style="display:none" />
+            </div>
+        </ContentTemplate>
+    </asp:UpdatePanel>
+    <asp:UpdateProgress ID="UpdateProgress1" runat="server">
+        <ProgressTemplate>Please wait...</ProgressTemplate>
+    </asp:UpdateProgress>
+</asp:Content>
