@@ -106,14 +106,15 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
     private void SearchData()
     {
         string DynQuery = "";
-        // Index 0 is treated as no selection, so no filter is added for that list.
+        // Index 0 is treated as no selection, so no filter is added for that list. The queries
+        // below join no Device_Master, so client and site are matched on Site_Master.
         if (Client_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND DEVICE_MASTER.Client_ID=" + ToSqlId(Client_Name.SelectedValue) + "";
+            DynQuery += " AND Site_Master.Client_ID=" + ToSqlId(Client_Name.SelectedValue) + "";
         }
         if (Site_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND DEVICE_MASTER.Site_ID=" + ToSqlId(Site_Name.SelectedValue) + "";
+            DynQuery += " AND Site_Master.Site_ID=" + ToSqlId(Site_Name.SelectedValue) + "";
         }
         if (Crop_Name.SelectedIndex > 0)
         {
