@@ -47,16 +47,7 @@ wait_port 1433 "SQL Server stand-in"
 start_bg weather dotnet "$ROOT/stubs/Weather/bin/Debug/net10.0/Weather.dll" --port 8090 \
   --data "${WEATHER_DATA:-$ROOT/stubs/Weather/forecasts.csv}"
 wait_port 8090 "weather stand-in"
-# The site's clock (postdata.aspx reads it): SITE_CLOCK fixes it for the whole run through faketime; otherwise
-# the site runs under libfaketime reading data/run/site-clock (absent or empty: real time; else an offset such as
-# "-3600" seconds or "-2d", re-read every second), so tests can move the clock without a restart.
-rm -f "$DATA/run/site-clock"
-CLOCK=(env)
-FAKELIB=$(ls /usr/lib/*/faketime/libfaketime.so.1 2>/dev/null | head -n 1 || true)
-if [ -n "${SITE_CLOCK:-}" ]; then CLOCK=(faketime "$SITE_CLOCK")
-elif [ -n "$FAKELIB" ]; then CLOCK=(env LD_PRELOAD="$FAKELIB" FAKETIME_TIMESTAMP_FILE="$DATA/run/site-clock"
-  FAKETIME_CACHE_DURATION=1 FAKETIME_DONT_FAKE_MONOTONIC=1 NO_FAKE_STAT=1); fi
-start_bg fastcgi "${CLOCK[@]}" fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000
+start_bg fastcgi ${SITE_CLOCK:+faketime "$SITE_CLOCK"} fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000
 wait_port 9000 "fastcgi-mono-server4"
 nginx -p "$DATA/" -c "$ROOT/nginx.conf"
 wait_port 8080 nginx

@@ -26,10 +26,12 @@ public sealed class SiteFixture : IDisposable
     private static string FindRoot()
     {
         string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "start.sh")))
+        while (dir != null && !File.Exists(Path.Combine(dir, "start.sh")))
             dir = Path.GetDirectoryName(dir);
-        return dir;
+        return dir ?? Path.GetDirectoryName(Path.GetDirectoryName(SourceFile())); // built outside the tree (--artifacts-path)
     }
+
+    private static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = "") => path;
 
     private static bool Answers()
     {
