@@ -39,6 +39,10 @@ CREATE CAST (citext AS boolean) WITH INOUT AS ASSIGNMENT;
 CREATE CAST (text AS integer) WITH INOUT AS ASSIGNMENT;
 CREATE CAST (citext AS integer) WITH INOUT AS ASSIGNMENT;
 
+-- LIKE on a number column compares the number's text, as SQL Server converts it
+CREATE FUNCTION tsql_number_like(double precision, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1::text ILIKE $2 $$;
+CREATE OPERATOR ~~ (LEFTARG = double precision, RIGHTARG = text, FUNCTION = tsql_number_like);
+
 -- date functions
 CREATE FUNCTION getutcdate() RETURNS timestamp LANGUAGE sql STABLE AS $$ SELECT (now() AT TIME ZONE 'utc')::timestamp $$;
 CREATE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS $$ SELECT localtimestamp $$;
