@@ -4,7 +4,7 @@ namespace Irrigation.Tests;
 [Collection("site")]
 public class AccountTests
 {
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+    private static string Unique(string prefix) => prefix + MasterDataPage.Unique();
 
     [Fact]
     public void AdminSignsInToTheDashboardAndIsLogged()

@@ -6,18 +6,12 @@ namespace Irrigation.Tests;
 /// </summary>
 public sealed class MailFixture : IDisposable
 {
-    private static readonly string Script = Path.Combine(SourceFolder(), "mail", "mail-servers.sh");
+    private static readonly string Script = Path.Combine(SiteFixture.Root, "tests", "mail", "mail-servers.sh");
     public readonly string Folder = Directory.CreateTempSubdirectory("irrigation-mail-").FullName;
 
     public MailFixture()
     {
         Run("start");
-    }
-
-    // The tests' source folder, also when the tests are built elsewhere (--artifacts-path).
-    private static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-    {
-        return Path.GetDirectoryName(file);
     }
 
     /// <summary>start, stop, start-pop3 or stop-pop3.</summary>

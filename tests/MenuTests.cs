@@ -6,7 +6,7 @@ namespace Irrigation.Tests;
 [Collection("site")]
 public class MenuTests
 {
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+    private static string Unique(string prefix) => prefix + MasterDataPage.Unique();
     private static long Count(string sql) => Convert.ToInt64(SiteFixture.Sql(sql) is DBNull ? 0 : SiteFixture.Sql(sql));
     private static string Label(string html, string id) => Regex.Match(html, "id=\"[^\"]*_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value;
     private static string Hidden(string html, string id) => Regex.Match(html, "id=\"[^\"]*_" + id + "\"[^>]* value=\"([^\"]*)\"").Groups[1].Value;
