@@ -184,6 +184,16 @@ public class DeviceReadingTests : IClassFixture<ClockedSites>
     }
 
     [Fact]
+    public void DayReadingsInARowAllAnswerAndWriteTheirRecipes()
+    {
+        foreach (string imei in Enumerable.Range(0, 5).Select(_ => NewDevice()).ToList())
+        {
+            Assert.Equal("Sucesssucess", Reading(imei, 25, DayClock));
+            Assert.NotNull(Recipe("current_recipes", "recipe_id", imei));
+        }
+    }
+
+    [Fact]
     public void CallWithoutImeiOrBusValueIsRefused()
     {
         Assert.Equal("IMEI Required !!", Post("Bus1=1&Bus2=2&Bus3=3&Bus4=4"));

@@ -122,6 +122,17 @@ public class MasterDataPart1Tests
     }
 
     [Fact]
+    public void SaveWithAnEmptyRequiredNameStoresNothing()
+    {
+        long before = (long)SiteFixture.Sql("SELECT COUNT(*) FROM client_master");
+        var page = MasterDataPage.Open("clientmaster.aspx");
+        page.AddRecord(Client(""));
+        Assert.Contains("rfvClient_Name\" style=\"color:Red;\">Client name required<", page.Html); // shown: no display:none
+        Assert.Equal("", page.Message);
+        Assert.Equal(before, SiteFixture.Sql("SELECT COUNT(*) FROM client_master"));
+    }
+
+    [Fact]
     public void ClientUsedBySiteCannotBeDeletedButAnUnusedOneCan()
     {
         string x = MasterDataPage.Unique();
@@ -194,6 +205,33 @@ public class MasterDataPart1Tests
         Assert.Equal("/ViewMap.aspx", user.Url.AbsolutePath);
         string menu = Regex.Match(user.Get("clientmaster.aspx"), "<ul class=\"menu\">.*?<h2>", RegexOptions.Singleline).Value;
         Assert.Equal(new[] { "clientmaster.aspx" }, Regex.Matches(menu, "href=['\"]([^'\"]+)").Select(m => m.Groups[1].Value));
+    }
+
+    [Fact]
+    public void LastOnUserMasterWithAdminLastByNameStopsThere()
+    {
+        // Users named after "admin" are moved before it for the test and given their names back.
+        string mark = "0~" + MasterDataPage.Unique() + "~";
+        SiteFixture.Sql($"UPDATE user_master SET user_name = '{mark}' || user_name WHERE user_name > 'admin'");
+        try
+        {
+            SiteFixture.CreateUser("Aaron" + MasterDataPage.Unique(), "pw");
+            var page = MasterDataPage.Open("UserMaster.aspx");
+            page.Last();
+            int last = page.Position;
+            Assert.Equal(SiteFixture.Sql("SELECT COUNT(*) FROM user_master"), (long)last);
+            page.Next();
+            Assert.Equal(last, page.Position);
+            page.First();
+            page.Previous();
+            Assert.Equal(1, page.Position);
+            Assert.Equal(SiteFixture.Sql("SELECT user_name::text FROM user_master ORDER BY user_name LIMIT 1"), page.Value("User_Name"));
+        }
+        finally
+        {
+            SiteFixture.Sql($"UPDATE user_master SET user_name = substr(user_name, {mark.Length + 1}) WHERE user_name LIKE '{mark}%'");
+        }
+        Assert.Contains("txtUserName", new Browser().Get("Login.aspx"));
     }
 
     [Fact]

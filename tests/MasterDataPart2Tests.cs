@@ -271,7 +271,7 @@ public class MasterDataPart2Tests
         var page = MasterDataPage.Open("SoileTypeMaster.aspx");
         page.AddRecord(new() { ["Soil_Type"] = "W" + x, ["Total_Available_Water"] = "0", ["Readily_Available_Water"] = "5" });
         Assert.Equal("Total Available Water Required !!", page.Error);
-        page.Save(new() { ["Total_Available_Water"] = "5", ["Readily_Available_Water"] = "" });
+        page.Save(new() { ["Total_Available_Water"] = "5", ["Readily_Available_Water"] = "0" });
         Assert.Equal("Readily Available Water Required !!", page.Error);
         Assert.Equal(0L, SiteFixture.Sql($"SELECT COUNT(*) FROM soil_type_master WHERE soil_type = 'W{x}'"));
     }

@@ -26,8 +26,8 @@
                     <asp:ListItem>End With</asp:ListItem>
                     <asp:ListItem>Like</asp:ListItem>
                     <asp:ListItem>=</asp:ListItem>
-                    <asp:ListItem Value="&gt;">&gt;</asp:ListItem>
-                    <asp:ListItem Value="&lt;">&lt;</asp:ListItem>
+                    <asp:ListItem Value="&gt;" Text="&gt;" />
+                    <asp:ListItem Value="&lt;" Text="&lt;" />
                 </asp:DropDownList>
                 <asp:TextBox ID="txtSearch" runat="server" />
                 <asp:RadioButtonList ID="RadioButtonList1" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow">
@@ -44,8 +44,8 @@
                     <asp:ListItem>End With</asp:ListItem>
                     <asp:ListItem>Like</asp:ListItem>
                     <asp:ListItem>=</asp:ListItem>
-                    <asp:ListItem Value="&gt;">&gt;</asp:ListItem>
-                    <asp:ListItem Value="&lt;">&lt;</asp:ListItem>
+                    <asp:ListItem Value="&gt;" Text="&gt;" />
+                    <asp:ListItem Value="&lt;" Text="&lt;" />
                 </asp:DropDownList>
                 <asp:TextBox ID="txtSearch1" runat="server" />
                 <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="txtSearch1" ErrorMessage="Second search value required" Display="Dynamic" Enabled="false" ValidationGroup="search" />

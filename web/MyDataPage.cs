@@ -41,11 +41,23 @@ public class MyDataPage : System.Web.UI.Page
             new SqlParameter("@position", currentPosition));
     }
 
+    /// <summary>
+    /// Moves to the first, previous, next or last record and shows it (Next at the last record and
+    /// Previous at the first show nothing new), then hands the command to MyRefresh. Save goes no
+    /// further when the button's validators failed.
+    /// </summary>
     public void MyButtonClick(string command)
     {
+        if (command == "Save" && !IsValid)
+            return;
         if (command == "First" || command == "Previous" || command == "Next" || command == "Last")
         {
             int count = RecordCount();
+            if ((command == "Next" && currentPosition >= count) || (command == "Previous" && currentPosition <= 1))
+            {
+                MyRefresh(command);
+                return;
+            }
             if (command == "First")
                 currentPosition = 1;
             else if (command == "Previous")

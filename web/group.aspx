@@ -88,16 +88,16 @@
                     </ContentTemplate>
                 </ajaxToolkit:TabPanel>
             </ajaxToolkit:TabContainer>
+            <div>
+                Record <asp:Label ID="lblCurrentPosition" runat="server" Text="0" />
+                <asp:Label ID="lblRowId" runat="server" Text="0" Style="display:none" />
+                <asp:Label ID="lblMode" runat="server" Style="display:none" />
+                <asp:Label ID="lblAddRight" runat="server" Style="display:none" />
+                <asp:Label ID="lblEditRight" runat="server" Style="display:none" />
+                <asp:Label ID="lblDelRight" runat="server" Style="display:none" />
+            </div>
         </ContentTemplate>
     </asp:UpdatePanel>
-    <div>
-        Record <asp:Label ID="lblCurrentPosition" runat="server" Text="0" />
-        <asp:Label ID="lblRowId" runat="server" Text="0" Style="display:none" />
-        <asp:Label ID="lblMode" runat="server" Style="display:none" />
-        <asp:Label ID="lblAddRight" runat="server" Style="display:none" />
-        <asp:Label ID="lblEditRight" runat="server" Style="display:none" />
-        <asp:Label ID="lblDelRight" runat="server" Style="display:none" />
-    </div>
     <asp:UpdateProgress ID="UpdateProgress1" runat="server">
         <ProgressTemplate>Please wait...</ProgressTemplate>
     </asp:UpdateProgress>

@@ -284,6 +284,8 @@ public partial class PostData : MyDataPage
         HttpWebResponse response = (HttpWebResponse)request.GetResponse();
         streamReader = new StreamReader(response.GetResponseStream());
         responseFromServer = streamReader.ReadToEnd();
+        streamReader.Close();
+        response.Close();
 
         RootObject json = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
 
