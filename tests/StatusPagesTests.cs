@@ -182,6 +182,27 @@ public class StatusPagesTests
     }
 
     [Fact]
+    public void NullsSortAsTheLowestValueInTheGridAndOnTheMap()
+    {
+        int c = Client("nc" + s), site = Site(c, "ns" + s), other = Site(c, "nt" + s);
+        Device(c, site, "read" + s, "NULL", 5);
+        Device(c, site, "none" + s, "NULL"); // no reading: Bus 1 is NULL
+        var b = Open("DeviceStatus.aspx");
+        Pick(b, "Client_Name", c);
+        Search(b);
+        var (asc, desc) = SortTwice(b, "Bus_1_Reading");
+        Before(asc, "none" + s, "read" + s);
+        Before(desc, "read" + s, "none" + s);
+
+        // The map lists active devices (DeviceStatus 1) before faulty ones (NULL).
+        Device(c, other, "active" + s, "true", 7);
+        b = Open("Filtring.aspx");
+        string clients = b.NameOf("Client_Name");
+        b.Submit(new() { ["MapType"] = "Device" }, button: "btnSearch", extra: new KeyValuePair<string, string>[] { new(clients, c.ToString()) });
+        Before(b.Html, "active" + s, "read" + s);
+    }
+
+    [Fact]
     public void StatusPagesAndMapShowOtherUsersOnlyTheSitesOfTheirGroups()
     {
         int c = Client("gc" + s), mine = Site(c, "mine" + s), theirs = Site(c, "theirs" + s), crop = Crop("gcrop" + s);

@@ -145,6 +145,7 @@ public sealed class Translator
 
         tokens = ForXmlPath(tokens);
         tokens = Top(tokens);
+        tokens = OrderByNulls(tokens);
         tokens = Expressions(tokens, scopeIdentity);
         tokens = NumberVariables(tokens, result.Variables);
         string sql = Tokenizer.Render(tokens);
@@ -352,6 +353,32 @@ public sealed class Translator
             return Top(output);
         }
         return tokens;
+    }
+
+    private static readonly string[] OrderByEnds = { "LIMIT", "OFFSET", "FETCH", "FOR", "UNION", "EXCEPT", "INTERSECT", "OPTION", "ROWS", "RANGE" };
+
+    // ORDER BY a, b DESC -> ORDER BY a NULLS FIRST, b DESC NULLS LAST: SQL Server sorts NULL as the lowest value.
+    private static List<Token> OrderByNulls(List<Token> tokens)
+    {
+        var output = new List<Token>();
+        var clauses = new Stack<int>(); // the depth of each open ORDER BY list
+        int depth = 0;
+        foreach (var token in tokens)
+        {
+            if (clauses.Count > 0 && clauses.Peek() == depth
+                && (token.IsSymbol(")") || token.IsSymbol(",") || token.IsSymbol(";") || OrderByEnds.Any(token.IsWord)))
+            {
+                output.Add(Token.Word(output[^1].IsWord("DESC") ? "NULLS LAST" : "NULLS FIRST"));
+                if (!token.IsSymbol(",")) clauses.Pop();
+            }
+            if (token.IsSymbol("(")) depth++;
+            if (token.IsSymbol(")")) depth--;
+            if (token.IsWord("BY") && output.Count > 0 && output[^1].IsWord("ORDER")) clauses.Push(depth);
+            output.Add(token);
+        }
+        if (clauses.Count > 0)
+            output.Add(Token.Word(output[^1].IsWord("DESC") ? "NULLS LAST" : "NULLS FIRST"));
+        return output;
     }
 
     private static readonly Dictionary<int, string> DateStyles = new()
