@@ -363,12 +363,13 @@ public sealed class Translator
         var output = new List<Token>();
         var clauses = new Stack<int>(); // the depth of each open ORDER BY list
         int depth = 0;
+        void EndItem() => output.Add(Token.Word(output[^1].IsWord("DESC") ? "NULLS LAST" : "NULLS FIRST"));
         foreach (var token in tokens)
         {
             if (clauses.Count > 0 && clauses.Peek() == depth
                 && (token.IsSymbol(")") || token.IsSymbol(",") || token.IsSymbol(";") || OrderByEnds.Any(token.IsWord)))
             {
-                output.Add(Token.Word(output[^1].IsWord("DESC") ? "NULLS LAST" : "NULLS FIRST"));
+                EndItem();
                 if (!token.IsSymbol(",")) clauses.Pop();
             }
             if (token.IsSymbol("(")) depth++;
@@ -377,7 +378,7 @@ public sealed class Translator
             output.Add(token);
         }
         if (clauses.Count > 0)
-            output.Add(Token.Word(output[^1].IsWord("DESC") ? "NULLS LAST" : "NULLS FIRST"));
+            EndItem();
         return output;
     }
 
