@@ -285,4 +285,15 @@ public class MasterDataPart1Tests
         page.Click("imgBtnSave", new() { ["Contact_Number"] = before });
         Assert.Equal(before, SiteFixture.Sql("SELECT contact_no::text FROM company_setup"));
     }
+    [Fact]
+    public void SaveButtonsValidateInTheBrowserBeforeAnyPostback()
+    {
+        var browser = new Browser().SignIn("admin", "admin");
+        foreach (var (path, button, group) in new[] { ("clientmaster.aspx", "imgBtnSave", "entry"), ("changepassword.aspx", "imgBtnAdd", ""), ("companysetup.aspx", "imgBtnSave", "") })
+        {
+            browser.Get(path);
+            string onclick = Regex.Match(browser.Html, "id=\"[^\"]*_" + button + "\"[^>]*onclick=\"([^\"]*)\"").Groups[1].Value;
+            Assert.StartsWith("return Page_ClientValidate('" + group + "');", System.Net.WebUtility.HtmlDecode(onclick));
+        }
+    }
 }

@@ -21,5 +21,5 @@
         <asp:CompareValidator ID="CompareValidator1" runat="server" ControlToValidate="ConfirmPwd" ControlToCompare="NewPwd" ErrorMessage="Passwords do not match" Display="Dynamic" />
         <ajaxToolkit:ValidatorCalloutExtender ID="ValidatorCalloutExtender3" runat="server" TargetControlID="CompareValidator1" />
     </div>
-    <asp:ImageButton ID="imgBtnAdd" runat="server" AlternateText="Save" OnClick="imgBtnAdd_Click" />
+    <asp:ImageButton ID="imgBtnAdd" runat="server" AlternateText="Save" OnClick="imgBtnAdd_Click" OnClientClick="return Page_ClientValidate('');" />
 </asp:Content>

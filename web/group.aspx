@@ -5,7 +5,7 @@
         <ContentTemplate>
             <div>
                 <asp:ImageButton ID="imgBtnAdd" runat="server" AlternateText="Add" CausesValidation="false" OnClick="imgBtnAdd_Click" />
-                <asp:ImageButton ID="imgBtnSave" runat="server" AlternateText="Save" ValidationGroup="entry" OnClick="imgBtnSave_Click" />
+                <asp:ImageButton ID="imgBtnSave" runat="server" AlternateText="Save" ValidationGroup="entry" OnClick="imgBtnSave_Click" OnClientClick="return Page_ClientValidate('entry');" />
                 <asp:ImageButton ID="imgBtnDelete" runat="server" AlternateText="Delete" CausesValidation="false" OnClick="imgBtnDelete_Click" OnClientClick="return confirm('Delete this record?');" />
                 <asp:ImageButton ID="imgBtnCancel" runat="server" AlternateText="Cancel" CausesValidation="false" OnClick="imgBtnCancel_Click" />
                 <asp:ImageButton ID="imgBtnFirst" runat="server" AlternateText="First" CausesValidation="false" OnClick="imgBtnFirst_Click" />

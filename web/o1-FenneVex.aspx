@@ -5,7 +5,7 @@
         <ContentTemplate>
             <div class="toolbar">
                 <asp:ImageButton ID="imgBtnAdd" runat="server" AlternateText="Add" ToolTip="Add" CausesValidation="false" OnClick="imgBtnAdd_Click" />
-                <asp:ImageButton ID="imgBtnSave" runat="server" AlternateText="Save" ToolTip="Save" ValidationGroup="entry" OnClick="imgBtnSave_Click" />
+                <asp:ImageButton ID="imgBtnSave" runat="server" AlternateText="Save" ToolTip="Save" ValidationGroup="entry" OnClick="imgBtnSave_Click" OnClientClick="return Page_ClientValidate('entry');" />
                 <asp:ImageButton ID="imgBtnDelete" runat="server" AlternateText="Delete" ToolTip="Delete" CausesValidation="false" OnClick="imgBtnDelete_Click" OnClientClick="return confirm('Delete this record?');" />
                 <asp:ImageButton ID="imgBtnCancel" runat="server" AlternateText="Cancel" ToolTip="Cancel" CausesValidation="false" OnClick="imgBtnCancel_Click" />
                 <asp:ImageButton ID="imgBtnFirst" runat="server" AlternateText="First" ToolTip="First" CausesValidation="false" OnClick="imgBtnFirst_Click" />
