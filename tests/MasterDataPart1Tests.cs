@@ -148,6 +148,7 @@ public class MasterDataPart1Tests
         page.Delete();
         Assert.Equal("Record deleted sucessfully!!", page.Message);
         Assert.Equal(1L, SiteFixture.Sql($"SELECT COUNT(*) FROM client_master WHERE client_name LIKE 'C_{x}'"));
+        Assert.Equal(1L, SiteFixture.Sql($"SELECT COUNT(*) FROM user_log WHERE log_text = 'Client CF{x} Deleted.'"));
     }
 
     [Fact]
@@ -225,13 +226,32 @@ public class MasterDataPart1Tests
             page.First();
             page.Previous();
             Assert.Equal(1, page.Position);
-            Assert.Equal(SiteFixture.Sql("SELECT user_name::text FROM user_master ORDER BY user_name LIMIT 1"), page.Value("User_Name"));
+            Assert.Equal(SiteFixture.Sql("SELECT user_name::text FROM user_master ORDER BY user_master.user_name LIMIT 1"), page.Value("User_Name"));
         }
         finally
         {
             SiteFixture.Sql($"UPDATE user_master SET user_name = substr(user_name, {mark.Length + 1}) WHERE user_name LIKE '{mark}%'");
         }
         Assert.Contains("txtUserName", new Browser().Get("Login.aspx"));
+    }
+
+    [Fact]
+    public void DeletingAUserRemovesItsRightsAndGroupsAndLeavesTheNextUsers()
+    {
+        string x = MasterDataPage.Unique();
+        int group = NewGroup("DG" + x, NewClient("DC" + x));
+        int a = SiteFixture.CreateUser("Del" + x + "A", "pw", (8, true, true), (9, true, false), (10, true, false));
+        int b = SiteFixture.CreateUser("Del" + x + "B", "pw", (8, true, true), (9, true, false), (10, true, false), (11, true, false));
+        SiteFixture.Sql($"INSERT INTO user_group VALUES ({a}, {group}), ({b}, {group})");
+        var page = MasterDataPage.Open("UserMaster.aspx");
+        page.Search("User Name", "Start With", "Del" + x);
+        page.EditRow("Del" + x + "A");
+        page.Delete();
+        Assert.Equal("Record deleted sucessfully!!", page.Message);
+        string Left(int user) => (string)SiteFixture.Sql($"SELECT (SELECT COUNT(*) FROM user_master WHERE user_id = {user}) || ' ' || " +
+            $"(SELECT COUNT(*) FROM rights_master WHERE user_id = {user}) || ' ' || (SELECT COUNT(*) FROM user_group WHERE user_id = {user})");
+        Assert.Equal("0 0 0", Left(a));
+        Assert.Equal("1 4 1", Left(b));
     }
 
     [Fact]
@@ -285,6 +305,7 @@ public class MasterDataPart1Tests
         page.Click("imgBtnSave", new() { ["Contact_Number"] = before });
         Assert.Equal(before, SiteFixture.Sql("SELECT contact_no::text FROM company_setup"));
     }
+
     [Fact]
     public void SaveButtonsValidateInTheBrowserBeforeAnyPostback()
     {

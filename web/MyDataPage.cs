@@ -81,7 +81,10 @@ public class MyDataPage : System.Web.UI.Page
     {
     }
 
-    /// <summary>Handles "Delete": removes the row read with row version rowId and shows the row now at the position.</summary>
+    /// <summary>
+    /// Handles "Delete": removes the row read with row version rowId and loads the row now at the position
+    /// into dtMain; the controls still show the deleted record for the page's own delete code.
+    /// </summary>
     public virtual void MyRefresh(string command)
     {
         if (command != "Delete")
@@ -90,7 +93,6 @@ public class MyDataPage : System.Web.UI.Page
             new SqlParameter("@rowId", rowId));
         currentPosition = Math.Max(1, Math.Min(currentPosition, RecordCount()));
         GetData();
-        DisplayData();
     }
 
     public void cancel()
