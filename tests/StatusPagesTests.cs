@@ -299,12 +299,18 @@ public class StatusPagesTests
         Pick(b, "Client_Name", c);
         Search(b);
         Assert.Equal("1", Regex.Match(b.Html, "_Faulty_Devices\">(\\d+)<").Groups[1].Value);
-        string grid = GridHtml(b);
-        foreach (var (status, colour) in new[] { ("Recent", "A9D18E"), ("Caution", "FFD966"), ("Critical", "FF6B6B"), ("Pending", "FF6B6B") })
+        void Coloured()
         {
-            var row = Regex.Match(grid, "<tr[^>]*>(?:(?!</tr>).)*?<td>" + status + "</td>", RegexOptions.Singleline).Value;
-            Assert.Contains("background-color:#" + colour, row, StringComparison.OrdinalIgnoreCase);
+            foreach (var (status, colour) in new[] { ("Recent", "A9D18E"), ("Caution", "FFD966"), ("Critical", "FF6B6B"), ("Pending", "FF6B6B") })
+            {
+                var row = Regex.Match(GridHtml(b), "<tr[^>]*>(?:(?!</tr>).)*?<td>" + status + "</td>", RegexOptions.Singleline).Value;
+                Assert.Contains("background-color:#" + colour, row, StringComparison.OrdinalIgnoreCase);
+            }
         }
+        Coloured();
+        Pick(b, "Client_Name", c); // a postback that keeps the grid without searching again
+        Coloured();
+        string grid = GridHtml(b);
         Assert.Contains($"rc{s} | rs{s} | rcrop{s} |", Row(grid, "101.00"));
         Assert.Contains("| 40% | 35.00% | 30.00 | 15.00 | 20.00 | Recent | 4.10 |", Row(grid, "101.00"));
     }

@@ -197,17 +197,17 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
             // the red style.
             if (e.Row.Cells[13].Text == "Recent")
             {
-                e.Row.BackColor = System.Drawing.Color.FromName("#A9D18E");
+                e.Row.BackColor = System.Drawing.ColorTranslator.FromHtml("#A9D18E");
                 e.Row.ForeColor = System.Drawing.Color.White;
             }
             else if (e.Row.Cells[13].Text == "Caution")
             {
-                e.Row.BackColor = System.Drawing.Color.FromName("#FFD966");
+                e.Row.BackColor = System.Drawing.ColorTranslator.FromHtml("#FFD966");
                 e.Row.ForeColor = System.Drawing.Color.Black;
             }
             else
             {
-                e.Row.BackColor = System.Drawing.Color.FromName("#FF6B6B");
+                e.Row.BackColor = System.Drawing.ColorTranslator.FromHtml("#FF6B6B");
                 e.Row.ForeColor = System.Drawing.Color.White;
             }
 
