@@ -59,9 +59,9 @@ public class AccountTests
         SiteFixture.CreateUser(name, "old1");
         var browser = new Browser().SignIn(name, "old1");
         browser.Get("changepassword.aspx");
-        browser.Submit(new() { ["OldPwd"] = "old1", ["NewPwd"] = "new1", ["ConfirmPwd"] = "new1" }, button: "imgBtnAdd");
+        browser.Submit(new() { ["OldPwd"] = "old1", ["NewPwd"] = "new'1", ["ConfirmPwd"] = "new'1" }, button: "imgBtnAdd");
         Assert.Contains("Password has been changed succesfully", browser.Html);
-        Assert.EndsWith("/ViewMap.aspx", new Browser().SignIn(name, "new1").Url.AbsolutePath);
+        Assert.EndsWith("/ViewMap.aspx", new Browser().SignIn(name, "new'1").Url.AbsolutePath);
     }
 
     [Fact]

@@ -80,11 +80,12 @@ public class MenuTests
     [Fact]
     public void WithoutASessionEachMasterPageSendsToLogin()
     {
+        using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(SiteFixture.BaseUrl) };
         foreach (string page in new[] { "changepassword.aspx", "home.aspx", "UnAuthorize.aspx" })
         {
-            var browser = new Browser();
-            browser.Get(page);
-            Assert.EndsWith("/Login.aspx", browser.Url.AbsolutePath);
+            var response = client.GetAsync(page).Result;
+            Assert.EndsWith("/Login.aspx", response.Headers.Location.ToString());
+            Assert.DoesNotContain("<form", response.Content.ReadAsStringAsync().Result); // the redirect alone, no page
         }
     }
 }

@@ -23,12 +23,12 @@ public partial class ReportMasterPage : System.Web.UI.MasterPage
     {
         if (Session["UserId"] == null)
         {
-            // Passing false skips ending the response, so the return is what stops the menu being
-            // built for a session with no user.
-            Response.Redirect("Login.aspx", false);
+            // Ending the response sends the redirect alone: the content page has already loaded,
+            // and none of it is rendered for a session with no user.
+            Response.Redirect("Login.aspx", true);
             return;
         }
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0)
+        if (Request.UserAgent != null && Request.UserAgent.IndexOf("AppleWebKit") > 0)
         {
             Request.Browser.Adapters.Clear();
         }
@@ -45,7 +45,7 @@ public partial class ReportMasterPage : System.Web.UI.MasterPage
         }
         else
         {
-            dtTemp = functionClassObj.GetData("SELECT Menu_Type, Menu_Name, Form_Url FROM Rights_Master JOIN Menu_Master ON Rights_Master.Form_Id = Menu_Master.Form_Id WHERE Form_Open = 1 AND LeftMenu=0 AND Show_In_Menu =1 AND User_Id = '" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "' ORDER BY CASE WHEN Menu_Type = 'Dashboard' THEN 'A' WHEN Menu_Type = 'Master' THEN 'B' ELSE Menu_Name END,Order_No");        
+            dtTemp = functionClassObj.GetData("SELECT Menu_Type, Menu_Name, Form_Url FROM Rights_Master JOIN Menu_Master ON Rights_Master.Form_Id = Menu_Master.Form_Id WHERE Form_Open = 1 AND LeftMenu=0 AND Show_In_Menu =1 AND User_Id = '" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "' ORDER BY CASE WHEN Menu_Type = 'Dashboard' THEN 'A' WHEN Menu_Type = 'Master' THEN 'B' ELSE Menu_Type END,Order_No");        
         }
         
         UserName.Text = Session["UserName"].ToString();

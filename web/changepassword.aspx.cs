@@ -60,7 +60,7 @@ public partial class ChangePassword : MyDataPage
     {
         String User_Id = Convert.ToString(Session["UserId"]);
                    
-        int iRow = FunctionClassObj.ExecuteCommand("UPDATE User_Master SET  User_pwd = EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','" + NewPwd.Text.Trim().Replace("'", "") + "') WHERE User_Id = '" + User_Id.Replace("'", "''") + "' AND CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('PASSPHRASE_PLACEHOLDER',User_Pwd)) ='" + OldPwd.Text.Trim().Replace("'", "''") + "'");
+        int iRow = FunctionClassObj.ExecuteCommand("UPDATE User_Master SET  User_pwd = EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','" + NewPwd.Text.Trim().Replace("'", "''") + "') WHERE User_Id = '" + User_Id.Replace("'", "''") + "' AND CONVERT(Varchar(30),DECRYPTBYPASSPHRASE('PASSPHRASE_PLACEHOLDER',User_Pwd)) ='" + OldPwd.Text.Trim().Replace("'", "''") + "'");
         if (iRow == 1)
         {
             Master.DisplayMessage("Password has been changed succesfully");

@@ -17,8 +17,15 @@ public partial class Logout : MyDataPage
             try
             {
 
-                // Logged first, while the session still identifies the user.
-                AddUserLog("LOGOUT");
+                // Logged first, while the session still identifies the user; a log that fails
+                // still signs the user out.
+                try
+                {
+                    AddUserLog("LOGOUT");
+                }
+                catch
+                {
+                }
 
                 System.Web.Security.FormsAuthentication.SignOut();
 
