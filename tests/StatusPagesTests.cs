@@ -178,7 +178,10 @@ public class StatusPagesTests
         int c = Client("sc" + s), site = Site(c, "ss" + s);
         for (int i = 0; i < 12; i++)
             Device(c, site, $"n{i:00}{s}", "NULL", i);
-        AssertSortFlipsAndPages(Open("DeviceStatus.aspx"), c, "Device_Name", "n00" + s, "n11" + s);
+        var b = Open("DeviceStatus.aspx");
+        AssertSortFlipsAndPages(b, c, "Device_Name", "n00" + s, "n11" + s);
+        Search(b); // keeps the descending sort: page 2 still holds n00
+        Assert.Contains("n00" + s, GridHtml(b));
     }
 
     [Fact]
@@ -394,6 +397,21 @@ public class StatusPagesTests
         var (asc, desc) = SortTwice(b, "Bus_1_Reading");
         Before(asc, "20.25", "30.25");
         Before(desc, "30.25", "20.25");
+        b.Submit(eventTarget: Grid, eventArgument: "Sort$Bus_1_Reading");
+        Search(b); // keeps the ascending sort
+        Before(GridHtml(b), "20.25", "30.25");
+    }
+
+    [Fact]
+    public void HistoricalDataListsTheNewestReadingFirstAcrossMonths()
+    {
+        int c = Client("hm" + s), site = Site(c, "hm" + s);
+        Device(c, site, "hm" + s, "true");
+        SiteFixture.Sql($"INSERT INTO device_historical_data (imei, site, insertion_date) VALUES ('Ihm{s}', {site}, '2024-01-20'), ('Ihm{s}', {site}, '2024-02-10')");
+        var b = Open("HistoricalData.aspx");
+        Pick(b, "Client_name", c);
+        Search(b, new() { ["FromDate"] = "01/01/2024", ["ToDate"] = "29/02/2024" });
+        Before(GridHtml(b), "10/02/2024", "20/01/2024");
     }
 
     [Fact]

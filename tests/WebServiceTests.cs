@@ -107,6 +107,8 @@ SELECT '2024-03-05 06:00', 30 + n, 25, 20, 1, 4, 5, 60, 'Pending', site_id FROM 
         Assert.Equal(new[] { "02/03/2024 09:30:00", "02/03/2024 09:30:00", "01/03/2024 08:00:00", "01/03/2024 08:00:00" },
             rows.Select(r => r.GetProperty("Insertion_Date").GetString()));
         Assert.All(rows, r => Assert.Equal(21.0, r.GetProperty("bus_1_Reading").GetDouble()));
+        rows = Rows("HistoricalGraph", "UserName", Name, "SiteName", Name, "FromDate", "01/03/2024", "ToDate", "30/04/2024");
+        Assert.Equal("01/04/2024 07:00:00", rows[0].GetProperty("Insertion_Date").GetString());
     }
 
     [Fact]

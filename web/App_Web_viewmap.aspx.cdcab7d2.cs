@@ -171,6 +171,7 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
             rptMarkers.DataSource = FunctionClassObj.GetData(query);
             rptMarkers.DataBind();
         } else if (MapType == "Site") {
+            lblView.Text = "Current View : Site Status";
             // Par1–Par6 hold the label text for the marker fields, which match the aliased Par
             // columns. Unused fields are cleared so labels from an earlier view don't show.
             Par4.Value = "";

@@ -15,6 +15,7 @@ public partial class DeviceStatus : MyDataPage
     protected void Page_Load(object sender, EventArgs e)
     {
         ShowError.Visible = false;
+        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
         if (!IsPostBack)
         {
             UpdateDeviceStatus();

@@ -135,7 +135,7 @@ public class Expert365 : System.Web.Services.WebService
         {
             return "Userame Required";
         }
-        dt = FunciotnClassObj.GetData("SELECT Device_Name,bus_1_Reading,bus_2_Reading,bus_3_Reading,bus_4_Reading,Convert(VARCHAR,Insertion_Date,103)+' '+Convert(VARCHAR,Insertion_Date,108) Insertion_Date FROM Device_Historical_Data  JOIN Device_master ON Device_Historical_Data.IMEI=Device_master.IMEI JOIN User_Master ON User_Master.Client_Id=Device_Master.Client_Id  JOIN Site_Master ON Site_Master.Site_Id= Device_Historical_Data.Site  where User_Name='" + UserName.Replace("'", "''") + "' AND Insertion_Date >='" + FunciotnClassObj.DateToMDY(FromDate) +" 00:00' AND Insertion_Date<='"+ FunciotnClassObj.DateToMDY(ToDate) +" 23:59' AND Site_Name='" + SiteName.Replace("'", "''") + "' ORDER BY Insertion_Date DESC");
+        dt = FunciotnClassObj.GetData("SELECT Device_Name,bus_1_Reading,bus_2_Reading,bus_3_Reading,bus_4_Reading,Convert(VARCHAR,Insertion_Date,103)+' '+Convert(VARCHAR,Insertion_Date,108) Insertion_Date FROM Device_Historical_Data  JOIN Device_master ON Device_Historical_Data.IMEI=Device_master.IMEI JOIN User_Master ON User_Master.Client_Id=Device_Master.Client_Id  JOIN Site_Master ON Site_Master.Site_Id= Device_Historical_Data.Site  where User_Name='" + UserName.Replace("'", "''") + "' AND Insertion_Date >='" + FunciotnClassObj.DateToMDY(FromDate) +" 00:00' AND Insertion_Date<='"+ FunciotnClassObj.DateToMDY(ToDate) +" 23:59:59.997' AND Site_Name='" + SiteName.Replace("'", "''") + "' ORDER BY Device_Historical_Data.Insertion_Date DESC");
         var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
         return JSONString;
     }

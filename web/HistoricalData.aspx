@@ -34,7 +34,7 @@
                     <asp:BoundField DataField="Bus_2_Reading" HeaderText="Bus 2" SortExpression="Bus_2_Reading" />
                     <asp:BoundField DataField="Bus_3_Reading" HeaderText="Bus 3" SortExpression="Bus_3_Reading" />
                     <asp:BoundField DataField="Bus_4_Reading" HeaderText="Bus 4" SortExpression="Bus_4_Reading" />
-                    <asp:BoundField DataField="insertion_date" HeaderText="Date" SortExpression="insertion_date" />
+                    <asp:BoundField DataField="insertion_date_text" HeaderText="Date" SortExpression="insertion_date" />
                 </Columns>
             </asp:GridView>
         </ContentTemplate>

@@ -83,7 +83,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
     protected void Page_Load(object sender, EventArgs e)
     {
-
+        Sort_Direction = (ViewState["SortHis"] ?? Sort_Direction).ToString();
         if (!IsPostBack)
         {
             ViewState["SortHis"] = Sort_Direction;
@@ -128,7 +128,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
         }
         if (ToDate.Text != "")
         {
-            condition += " AND insertion_date <='" + FunctionClassObj.DateToMDY(ToDate.Text.Trim()).Replace("'", "''") + " 23:59'";
+            condition += " AND insertion_date <='" + FunctionClassObj.DateToMDY(ToDate.Text.Trim()).Replace("'", "''") + " 23:59:59.997'";
         }
         // Index 0 is skipped, so the first list item means no filter on that field.
         if (Site_Name.SelectedIndex > 0)
@@ -146,10 +146,10 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
         // The same condition is applied to both halves. UNION also drops rows that appear in both
         // the current and historical tables.
-        GridView1.DataSource = FunctionClassObj.GetData("SELECT * FROM (SELECT Site_name,Client_Name,Device_Name,Device_Master.IMEI,Bus_1_Reading ,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Convert(VARCHAR,insertion_date,103)+' '+Convert(VARCHAR,insertion_date,108) insertion_date FROM Device_Current_Data " +
+        GridView1.DataSource = FunctionClassObj.GetData("SELECT * FROM (SELECT Site_name,Client_Name,Device_Name,Device_Master.IMEI,Bus_1_Reading ,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Convert(VARCHAR,insertion_date,103)+' '+Convert(VARCHAR,insertion_date,108) insertion_date_text,insertion_date FROM Device_Current_Data " +
                                                      " JOIN Site_Master ON Site_Master.Site_Id=Device_Current_Data.Site JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id JOIN Device_Master ON Device_Master.IMEI=Device_Current_Data.IMEI WHERE 1=1 "
                                                      + condition +
-                                                     " UNION SELECT Site_name,Client_Name,Device_Name,Device_Master.IMEI,Bus_1_Reading ,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Convert(VARCHAR,insertion_date,103)+' '+Convert(VARCHAR,insertion_date,108) insertion_date FROM Device_Historical_Data " +
+                                                     " UNION SELECT Site_name,Client_Name,Device_Name,Device_Master.IMEI,Bus_1_Reading ,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Convert(VARCHAR,insertion_date,103)+' '+Convert(VARCHAR,insertion_date,108) insertion_date_text,insertion_date FROM Device_Historical_Data " +
                                                      " JOIN Site_Master ON Site_Master.Site_Id=Device_Historical_Data.Site JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id JOIN Device_Master ON Device_Master.IMEI=Device_Historical_Data.IMEI WHERE 1=1 "
                                                      + condition + ")T1 ORDER BY " + Sort_Direction);
         GridView1.DataBind();

@@ -30,7 +30,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
     protected void Page_Load(object sender, EventArgs e)
     {
         ShowError.Visible = false;
-
+        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
         if (!IsPostBack)
         {
             ViewState["SortExpr"] = Sort_Direction;
@@ -183,7 +183,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
     protected void Site_Name_SelectedIndexChanged(object sender, EventArgs e)
     {
         // The crop list comes from the fields of the chosen client and site.
-        FunctionClassObj.BindDropDown(ref Crop_Name, "select Crop_Master.Crop_id,Crop_Name from Crop_master "+
+        FunctionClassObj.BindDropDown(ref Crop_Name, "select DISTINCT Crop_Master.Crop_id,Crop_Name from Crop_master "+
         " JOIN Field_master ON Field_master.Crop_Id=Crop_Master.Crop_Id WHERE Client_id=" + ToSqlId(Client_Name.SelectedValue) + " AND Site_Id=" + ToSqlId(Site_Name.SelectedValue) + " ORDER BY 2");
 
     }

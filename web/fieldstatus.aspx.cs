@@ -29,6 +29,7 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
         // The error panel is hidden on every request and shown again only when a search returns no
         // rows.
         ShowError.Visible = false;
+        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
         if (!IsPostBack)
         {
             ViewState["SortExpr"] = Sort_Direction;
@@ -179,6 +180,6 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
     protected void Site_Name_SelectedIndexChanged(object sender, EventArgs e)
     {
       // The crop list is limited to crops planted in fields of the chosen client and site.
-      FunctionClassObj.BindDropDown(ref Crop_Name, "select Crop_Master.Crop_id,Crop_Name from Crop_master  JOIN Field_master ON Field_master.Crop_Id=Crop_Master.Crop_Id WHERE Client_id=" + SqlValue(Client_Name.SelectedValue) +" AND Site_Id=" + SqlValue(Site_Name.SelectedValue)+ " ORDER BY 2");
+      FunctionClassObj.BindDropDown(ref Crop_Name, "select DISTINCT Crop_Master.Crop_id,Crop_Name from Crop_master  JOIN Field_master ON Field_master.Crop_Id=Crop_Master.Crop_Id WHERE Client_id=" + SqlValue(Client_Name.SelectedValue) +" AND Site_Id=" + SqlValue(Site_Name.SelectedValue)+ " ORDER BY 2");
     }
 }
