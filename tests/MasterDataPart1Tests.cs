@@ -62,6 +62,7 @@ public class MasterDataPart1Tests
         var page = MasterDataPage.Open("clientmaster.aspx");
         page.AddRecord(Client("CA" + x));
         Assert.Equal("Record saved sucessfully!!", page.Message);
+        Assert.Equal(("CA" + x, "CA" + x), (page.Value("Client_Name"), ClientAt(page.Position)));
         page.AddRecord(Client("CB" + x));
         Assert.Equal(2L, SiteFixture.Sql($"SELECT COUNT(*) FROM client_master WHERE client_name LIKE 'C_{x}'"));
 
@@ -108,6 +109,11 @@ public class MasterDataPart1Tests
         Assert.Contains("window.print()", printed);
         Assert.Contains(">CA" + x + "<", printed);
         Assert.Contains(">CB" + x + "<", printed);
+
+        // The entry tab clears into Add mode: Save adds the client.
+        page.Tab(0);
+        page.Save(Client("CT" + x));
+        Assert.Equal(1L, SiteFixture.Sql($"SELECT COUNT(*) FROM client_master WHERE client_name = 'CT{x}'"));
     }
 
     [Fact]
@@ -166,6 +172,7 @@ public class MasterDataPart1Tests
         int client = NewClient("GC" + x);
         int s1 = NewSite("SA" + x, client), s2 = NewSite("SB" + x, client);
         NewSite("SC" + x, client);
+        NewGroup("F" + x, 0); // no client; sorts before G<x>
         var page = MasterDataPage.Open("group.aspx");
         page.Add();
         page.Change("Client", new() { ["Client"] = client.ToString() });

@@ -48,6 +48,7 @@ public class MasterDataPart2Tests
         var page = MasterDataPage.Open(path);
         add(page, a);
         Assert.Equal("Record saved sucessfully!!", page.Message);
+        Assert.Equal((a[nameField], a[nameField]), (page.Value(nameField), At(page.Position)));
         add(page, b);
         Assert.Equal("Record saved sucessfully!!", page.Message);
 
@@ -194,7 +195,7 @@ public class MasterDataPart2Tests
         int group = Id($"INSERT INTO group_master (group_name, client_id, groupisactive) VALUES ('G{x}', {client}, true) RETURNING group_id");
         SiteFixture.Sql($"INSERT INTO group_site (group_id, site_id) VALUES ({group}, {inGroup})");
         int user = SiteFixture.CreateUser("gu" + x, "pw", (Id("SELECT form_id FROM menu_master WHERE form_url = 'Site.aspx'"), true, true));
-        SiteFixture.Sql($"UPDATE user_master SET client_id = {client} WHERE user_id = {user}; INSERT INTO user_group (user_id, group_id) VALUES ({user}, {group})");
+        SiteFixture.Sql($"UPDATE user_master SET client_id = {client} WHERE user_id = {user}; INSERT INTO user_group (user_id, group_id) VALUES ({user}, {group}); UPDATE rights_master SET form_update = true WHERE user_id = {user}");
 
         var page = MasterDataPage.Open("Site.aspx", "gu" + x, "pw");
         Assert.Equal(new[] { "GIn" + x }, page.GridRows().Select(r => r[2]));
@@ -202,8 +203,45 @@ public class MasterDataPart2Tests
         Assert.Equal(new[] { "0", client.ToString() }, Regex.Matches(clients, "value=\"([^\"]*)\"").Select(m => m.Groups[1].Value));
         page.Last();
         Assert.Equal((1, "GIn" + x), (page.Position, page.Value("Site_Name")));
+        page.Save(new() { ["Site_Address"] = "a", ["Area"] = "1" });
+        Assert.Equal(1, page.Position);
         page.Search("Site Name", "=", "GOut" + x);
         Assert.Equal("No Record Found.", page.Error);
+    }
+
+    [Fact]
+    public void UserWithoutDeleteEditOrAddRightGetsAccessDeniedAndNothingChanges()
+    {
+        string x = MasterDataPage.Unique();
+        var p = FieldParts(x);
+        Id($"INSERT INTO field_master (field_name, client_id, site_id) VALUES ('FF{x}', {p.Client}, {p.Site}) RETURNING field_id");
+        int g = Id($"INSERT INTO group_master (group_name, client_id, groupisactive) VALUES ('FG{x}', {p.Client}, true) RETURNING group_id");
+        var cases = new[] { (9, "Site.aspx", "Site_Name", "FS"), (10, "o1-FenneVex.aspx", "Field_Name", "FF"), (11, "CropMaster.aspx", "Crop_Name", "FCr"),
+            (12, "SoileTypeMaster.aspx", "Soil_Type", "FSo"), (13, "IrrigationTypeMaster.aspx", "Irrigation_Type", "FIr"), (8, "clientmaster.aspx", "Client_Name", "FC"),
+            (14, "group.aspx", "Group_Name", "FG"), (15, "UserMaster.aspx", "User_Name", "FU") };
+        // Open right only; Soil Type and User Master also insert, for their edit check.
+        int u = SiteFixture.CreateUser("FU" + x, "pw", cases.Select(c => (c.Item1, true, c.Item1 is 12 or 15)).ToArray());
+        SiteFixture.Sql($"UPDATE user_master SET client_id = {p.Client} WHERE user_id = {u}; INSERT INTO group_site (group_id, site_id) VALUES ({g}, {p.Site}); INSERT INTO user_group VALUES ({u}, {g})");
+        foreach (var (form, path, field, prefix) in cases)
+        {
+            string name = prefix + x;
+            Dictionary<string, string> Named(string n) => form == 9 ? new() { [field] = n, ["Site_Address"] = "a", ["Area"] = "1" } : new() { [field] = n };
+            var page = MasterDataPage.Open(path, "FU" + x, "pw");
+            page.Search(field.Replace('_', ' '), "=", name);
+            page.EditRow(name);
+            page.Delete();
+            Assert.Equal("Access Denied.", page.Error);
+            page.Save(Named(name + "e"));
+            Assert.Equal("Access Denied.", page.Error);
+            if (form is not (12 or 15))
+            {
+                page.Tab(1);
+                page.Tab(0);
+                page.Save(Named(name + "a"));
+                Assert.Equal("Access Denied.", page.Error);
+            }
+            Assert.Equal(name, SiteFixture.Sql($"SELECT string_agg({field}::text, ',') FROM {field.Replace("_Name", "")}_Master WHERE {field} LIKE '{name}%'"));
+        }
     }
 
     [Fact]

@@ -133,7 +133,8 @@ public class CropMaster : MyDataPage, IRequiresSessionState
     }
     public override void ClearData()
     {
-        lblUniqueId.Text = Crop_Name.Text = string.Empty;
+        lblUniqueId.Text = Crop_Name.Text = Initial_Groth_Phase.Text = Middle_Groth_Phase.Text = Mature_Groth_Phase.Text = Initial_Root_Depth.Text = Middle_Root_Depth.Text = Mature_Root_Depth.Text =
+            Initial_Crop_Coefficient.Text = Middle_Crop_Coefficient.Text = Mature_Crop_Coefficient.Text = Maximum_Lifecycle.Text = Depletion_Factor.Text = Effictiv_Area.Text = string.Empty;
         TabContainer1.ActiveTabIndex = 0;
         lblMode.Text = "Add";
     }
@@ -156,6 +157,11 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                 }
                 break;
             case "Delete":
+                if (lblDelRight.Text == "False")
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 rowId = Convert.ToInt32(lblRowId.Text);
                 if (TabContainer1.ActiveTabIndex == 1)
                 {
@@ -193,6 +199,11 @@ public class CropMaster : MyDataPage, IRequiresSessionState
             case "Save":
                 if (lblMode.Text != "")
                 {
+                    if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
+                    {
+                        Master.DisplayError("Access Denied.");
+                        return;
+                    }
                     if (SaveCheck())
                     {
                        
@@ -208,12 +219,13 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                             base.AddUserLog("Crop " + Crop_Name.Text + " Saved.");
                         }
                         Master.DisplayMessage("Record saved sucessfully!!");
-                        currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Crop_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                        int savedPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Crop_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                        searchRecords();
+                        currentPosition = savedPosition;
                         lblCurrentPosition.Text = System.Convert.ToString(currentPosition);
                         lblMode.Text = "Edit";
                         GetData();
                         DisplayData();
-                        searchRecords();
                         break;
                     }
                 }
@@ -378,7 +390,7 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                         currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                         GetData();
                         DisplayData();
-                        txtSearch.Focus();
+                        txtSearch1.Focus();
                         return;
                     }
                     if (Search_Opr2.SelectedValue == "Start With")
@@ -395,6 +407,8 @@ public class CropMaster : MyDataPage, IRequiresSessionState
             if (dtTemp.Rows.Count == 0)
             {
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
             }
             else
             {

@@ -85,6 +85,11 @@ public partial class IrrigationTypeMaster : MyDataPage
                 }
             case "Delete":
                 {
+                    if (lblDelRight.Text == "False")
+                    {
+                        Master.DisplayError("Access Denied.");
+                        return;
+                    }
                     rowId = Convert.ToInt32(lblRowId.Text);
 
                     if (TabContainer1.ActiveTabIndex == 1)
@@ -127,6 +132,11 @@ public partial class IrrigationTypeMaster : MyDataPage
                 {
                     if (lblMode.Text == "")
                         return;
+                    if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
+                    {
+                        Master.DisplayError("Access Denied.");
+                        return;
+                    }
 
                     // Check Conditions for Saving the Records.
                     if (!SaveCheck())
@@ -144,11 +154,14 @@ public partial class IrrigationTypeMaster : MyDataPage
                     }
                     Master.DisplayMessage("Record saved sucessfully!!");
 
-                    currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Irrigation_Type_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                    int savedPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Irrigation_Type_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                    searchRecords();
+                    currentPosition = savedPosition;
                     lblCurrentPosition.Text = Convert.ToString(currentPosition);
                    
                     lblMode.Text = "Edit"; 
-                    searchRecords();
+                    this.GetData();
+                    DisplayData();
                     break;
                 }
             case "Cancel":
@@ -349,7 +362,7 @@ public partial class IrrigationTypeMaster : MyDataPage
                         currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                         GetData();
                         DisplayData();
-                        txtSearch.Focus();
+                        txtSearch1.Focus();
                         return;
                     }
                     if (Search_Opr2.SelectedValue == "Start With")
@@ -375,6 +388,8 @@ public partial class IrrigationTypeMaster : MyDataPage
             if (dtTemp.Rows.Count == 0)
             { 	//if no records found for search text 
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
                 
             }
             else

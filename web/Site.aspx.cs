@@ -169,6 +169,11 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 break;
 
             case "Delete":
+                if (lblDelRight.Text == "False")
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 //Check for vaild Id.
                 rowId = Convert.ToInt32(lblRowId.Text);
                 if (TabContainer1.ActiveTabIndex == 1)
@@ -213,11 +218,11 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 searchRecords();
                 break;
             case "Save":
-                // For Checking User has Edit Right or not for updation purpose.
+                // For Checking User has Add/Edit Right or not for insertion/updation purpose.
                 if (lblMode.Text == "")
                     return;
 
-                if (lblMode.Text == "Edit" && lblEditRight.Text == "False")
+                if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
                 {
                     Master.DisplayError("Access Denied.");
                     return;
@@ -246,7 +251,7 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 }
 
                 Master.DisplayMessage("Record saved sucessfully!!");
-                currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName +" WHERE site_Id = '" + lblUniqueId.Text.Trim().Replace("'","") + "'");
+                currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (" + TableQuery + ") AS " + TableName +" WHERE site_Id = '" + lblUniqueId.Text.Trim().Replace("'","") + "'");
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
                 // The saved row's own row version: the next Save edits this row (after an Add it still held the row shown before).
                 lblRowId.Text = FunctionClassObj.GetData("SELECT CONVERT(int, time_stamp) FROM Site_Master WHERE Site_Id = @id", new System.Data.SqlClient.SqlParameter("@id", FunctionClassObj.StringToInt(lblUniqueId.Text))).Rows[0][0].ToString();
@@ -455,7 +460,7 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                         currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                         GetData();
                         DisplayData();
-                        txtSearch.Focus();
+                        txtSearch1.Focus();
                         return;
 
                     }
@@ -478,6 +483,8 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
             if (dtTemp.Rows.Count == 0)
             {
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
             }
             else
             {

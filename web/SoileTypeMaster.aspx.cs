@@ -75,6 +75,11 @@ public partial class SoilTypeMaster : MyDataPage
                 }
                 break;
             case "Delete":
+                if (lblDelRight.Text == "False")
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 rowId = Convert.ToInt32(lblRowId.Text);
                 if (TabContainer1.ActiveTabIndex == 1)
                 {
@@ -109,7 +114,7 @@ public partial class SoilTypeMaster : MyDataPage
                 }
                 break;
             case "Save":
-                if (lblAddRight.Text == "False")
+                if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
                 {
                     
                     Master.DisplayError("Access Denied.");
@@ -137,10 +142,13 @@ public partial class SoilTypeMaster : MyDataPage
                         AddUserLog("Soil Type " + Soil_Type.Text + " Saved.");
                     }
                     Master.DisplayMessage("Record saved sucessfully!!");
-                    currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Soil_Type_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                    int savedPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Soil_Type_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                    searchRecords();
+                    currentPosition = savedPosition;
                     lblCurrentPosition.Text = Convert.ToString(currentPosition);
                     lblMode.Text = "Edit";
-                    searchRecords();
+                    GetData();
+                    DisplayData();
                 }
                 break;
             case "Cancel":
@@ -338,7 +346,7 @@ public partial class SoilTypeMaster : MyDataPage
                             currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                             GetData();
                             DisplayData();
-                            txtSearch.Focus();
+                            txtSearch1.Focus();
                             return;
                         }
                     }
@@ -366,6 +374,8 @@ public partial class SoilTypeMaster : MyDataPage
             if (dtTemp.Rows.Count == 0)
             {
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
             }
             else
             {

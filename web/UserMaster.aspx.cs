@@ -146,6 +146,11 @@ public partial class UserMaster : MyDataPage
         }
         else if (command == "Delete")
         {
+            if (lblDelRight.Text == "False")
+            {
+                Master.DisplayError("Access Denied.");
+                return;
+            }
              rowId = Convert.ToInt32(lblRowId.Text);
              if (TabContainer1.ActiveTabIndex > 0)
              {
@@ -177,7 +182,7 @@ public partial class UserMaster : MyDataPage
 
         else if (command == "Save")
         {
-            if (lblAddRight.Text == "False")
+            if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
             {
                 Master.DisplayError("Access Denied.");
                 cancel();
@@ -227,11 +232,10 @@ public partial class UserMaster : MyDataPage
                     }
                 }
                 Master.DisplayMessage("Record saved sucessfully!!");
-                
+                searchRecords();
                 currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE User_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
                 lblMode.Text = "Edit";
-                searchRecords();
             }
             else
             {
@@ -456,7 +460,7 @@ public partial class UserMaster : MyDataPage
                         currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                         GetData();
                         DisplayData();
-                        txtSearch.Focus();
+                        txtSearch1.Focus();
                         return;
                     }
                 }
@@ -483,6 +487,8 @@ public partial class UserMaster : MyDataPage
         if (dtTemp.Rows.Count == 0)
         {
             Master.DisplayError("No Record Found.");
+            dgvSearchGrid.DataSource = dtTemp;
+            dgvSearchGrid.DataBind();
         }
         else
         {

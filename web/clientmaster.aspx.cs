@@ -67,6 +67,7 @@ public partial class ClientMaster : MyDataPage
         lblUniqueId.Text = Client_Name.Text = Address.Text = Contact_No.Text = Email_Id.Text = string.Empty ;
         ClientIsActive.SelectedIndex = Country.SelectedIndex = Time_Zone.SelectedIndex = 0;
         TabContainer1.ActiveTabIndex = 0;
+        lblMode.Text = "Add";
     }
 
     public override void MyRefresh(string command)
@@ -88,6 +89,11 @@ public partial class ClientMaster : MyDataPage
                }
                break;
             case "Delete":
+                if (lblDelRight.Text == "False")
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 rowId = Convert.ToInt32(lblRowId.Text);
                 if (TabContainer1.ActiveTabIndex != 1)
                 {
@@ -146,6 +152,11 @@ public partial class ClientMaster : MyDataPage
                 {
                     return;
                 }
+                if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 // CHECK-VALIDATE-THEN-SAVE-SET-DISPLAY
                 if (!SaveCheck()) //CHECK
                 {
@@ -163,12 +174,13 @@ public partial class ClientMaster : MyDataPage
                 }
 
                 Master.DisplayMessage("Record saved sucessfully!!");
-                currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Client_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                int savedPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Client_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
+                searchRecords();
+                currentPosition = savedPosition;
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
                 lblMode.Text = "Edit";
                 GetData(); // Refill Data
                 DisplayData(); // Fill Data to Controls
-                searchRecords();
                 break;
             case "Cancel":
                 if (dtMain.Rows.Count > 0)
@@ -376,7 +388,7 @@ public partial class ClientMaster : MyDataPage
                         currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                         GetData();
                         DisplayData();
-                        txtSearch.Focus();
+                        txtSearch1.Focus();
                         return ;
                     }
 
@@ -403,6 +415,8 @@ public partial class ClientMaster : MyDataPage
             if (dtTemp.Rows.Count == 0) //When No Data Found
             {
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
             }
             else
             {

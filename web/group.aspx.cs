@@ -83,6 +83,11 @@ public partial class GroupMaster : MyDataPage
                Group_Name.Focus();
                break;
            case "Delete":
+               if (lblDelRight.Text == "False")
+               {
+                   Master.DisplayError("Access Denied.");
+                   return;
+               }
                rowId = Convert.ToInt32(lblRowId.Text);
                if (TabContainer1.ActiveTabIndex == 1)
                {
@@ -117,6 +122,11 @@ public partial class GroupMaster : MyDataPage
                {
                    return;
                }
+               if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
+               {
+                   Master.DisplayError("Access Denied.");
+                   return;
+               }
                if (!SaveCheck()) return;
 
                if (lblMode.Text == "Add")
@@ -140,10 +150,10 @@ public partial class GroupMaster : MyDataPage
                }
                
                Master.DisplayMessage("Record saved sucessfully!!");
+               searchRecords();
                currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE Group_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
                lblCurrentPosition.Text = Convert.ToString(currentPosition);
                lblMode.Text = "Edit";
-               searchRecords();
                break;
            case "Cancel":
                if (dtMain.Rows.Count > 0)
@@ -278,7 +288,7 @@ public partial class GroupMaster : MyDataPage
                    j = j + 1;
                }
            }
-           string strSQL = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + strColumns + ", STUFF((Select ','+COALESCE(Site_Name, '') FROM Group_Site  JOIN Site_Master ON Site_Master.Site_Id=Group_Site.Site_Id  where Group_Master.Group_Id=Group_Site.Group_Id FOR XML PATH ('')),1,1,'') as SITES  FROM " + TableName +" JOIN Client_Master ON Client_Master.Client_Id=Group_Master.Client_Id) " + TableName;
+           string strSQL = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + strColumns + ", STUFF((Select ','+COALESCE(Site_Name, '') FROM Group_Site  JOIN Site_Master ON Site_Master.Site_Id=Group_Site.Site_Id  where Group_Master.Group_Id=Group_Site.Group_Id FOR XML PATH ('')),1,1,'') as SITES  FROM " + TableName +" LEFT JOIN Client_Master ON Client_Master.Client_Id=Group_Master.Client_Id) " + TableName;
            if (txtSearch.Text != string.Empty && ddSearch.SelectedValue != "--Select--")
            {
                strSQL = strSQL + " WHERE [" + ddSearch.SelectedItem.Text + "]";
@@ -306,7 +316,7 @@ public partial class GroupMaster : MyDataPage
                        Master.DisplayError("Search Value should be Numeric");
                        currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                        GetData(); DisplayData();
-                       txtSearch.Focus();
+                       txtSearch1.Focus();
                        return;
                    }
                    if (Search_Opr2.SelectedValue == "Start With")
@@ -323,6 +333,8 @@ public partial class GroupMaster : MyDataPage
            if (dtTemp.Rows.Count == 0)
            {
                Master.DisplayError("No Record Found.");
+               dgvSearchGrid.DataSource = dtTemp;
+               dgvSearchGrid.DataBind();
            }
            else
            {

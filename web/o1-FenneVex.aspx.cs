@@ -157,6 +157,11 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                 this.Field_Name.Focus();
                 break;
             case "Delete":
+                if (lblDelRight.Text == "False")
+                {
+                    Master.DisplayError("Access Denied.");
+                    return;
+                }
                 rowId = Convert.ToInt32(lblRowId.Text);
                 if (TabContainer1.ActiveTabIndex == 1)
                 {
@@ -186,7 +191,7 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
             case "Save":
                 if (lblMode.Text == "")
                     return;
-                if (lblMode.Text == "Edit" && lblEditRight.Text == "False")
+                if ((lblMode.Text == "Add" && lblAddRight.Text == "False") || (lblMode.Text == "Edit" && lblEditRight.Text == "False"))
                 {
                     Master.DisplayError("Access Denied.");
                     return;
@@ -206,12 +211,12 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                     AddUserLog("Field Name " + this.Field_Name.Text + " Saved.");
                 }
                 Master.DisplayMessage("Record saved sucessfully!!");
+                searchRecords();
                 currentPosition = FunctionClassObj.ExecuteScalar("SELECT row_no FROM (SELECT *,row_number() Over (Order By " + TableOrderBy + ") AS row_no FROM " + TableName + ") AS " + TableName + " WHERE  Field_Id = '" + lblUniqueId.Text.Trim().Replace("'", "") + "'");
                 lblCurrentPosition.Text = Convert.ToString(currentPosition);
                 // The saved row's own row version: the next Save edits this row (after an Add it still held the row shown before).
                 lblRowId.Text = FunctionClassObj.GetData("SELECT CONVERT(int, time_stamp) FROM Field_Master WHERE Field_Id = @id", new SqlParameter("@id", FunctionClassObj.StringToInt(lblUniqueId.Text))).Rows[0][0].ToString();
                 lblMode.Text = "Edit";
-                searchRecords();
                 break;
             case "Cancel":
                 if (dtMain.Rows.Count > 0)
@@ -386,7 +391,7 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                             currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                             GetData();
                             DisplayData();
-                            txtSearch.Focus();
+                            txtSearch1.Focus();
                             return;
                         }
 
@@ -407,6 +412,8 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
             if (dtTemp.Rows.Count == 0)
             {
                 Master.DisplayError("No Record Found.");
+                dgvSearchGrid.DataSource = dtTemp;
+                dgvSearchGrid.DataBind();
             }
             else
             {
