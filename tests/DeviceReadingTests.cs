@@ -28,12 +28,13 @@ public sealed class ClockedSites : IDisposable
         Grid($"IDCKZXDA90_tmax_mean_r005_{Day}_{Day}.nc", "tmax", "float", 30, true);
     }
 
-    private void Grid(string name, string variable, string type, int value, bool withTime)
+    /// <summary>A grid; a small one (compressed netCDF-4) stays under the size thresholds, as an incomplete file.</summary>
+    public void Grid(string name, string variable, string type, int value, bool withTime, bool small = false)
     {
         var cdl = new StringBuilder("netcdf grid {\ndimensions:\n");
         cdl.Append(withTime ? " time = 1 ;\n" : "").Append(" lat = 691 ;\n lon = 886 ;\nvariables:\n");
         cdl.Append(withTime ? " double time(time) ;\n" : ""); // so the grid is variable 1 in the temperature files
-        cdl.Append($" {type} {variable}({(withTime ? "time, " : "")}lat, lon) ;\n {variable}:_FillValue = 99{(type == "float" ? ".f" : ".")} ;\ndata:\n");
+        cdl.Append($" {type} {variable}({(withTime ? "time, " : "")}lat, lon) ;\n {variable}:_FillValue = 99{(type == "float" ? ".f" : ".")} ;\n{(small ? $" {variable}:_DeflateLevel = 9 ;\n" : "")}data:\n");
         cdl.Append(withTime ? " time = 0 ;\n" : "").Append($" {variable} = ");
         for (int i = 0; i < 349 * 886 + 819; i++)
             cdl.Append("_,"); // fill values up to the cell; ncgen fills the rest
@@ -41,7 +42,7 @@ public sealed class ClockedSites : IDisposable
         string cdlFile = Path.GetTempFileName(), path = Path.Combine(Web, "DataForSolarRadiation", name);
         File.WriteAllText(cdlFile, cdl.ToString());
         files.Add(path);
-        Run("ncgen", "-o", path, cdlFile);
+        Run("ncgen", "-k", small ? "nc4" : "classic", "-o", path, cdlFile);
         File.Delete(cdlFile);
     }
 
@@ -247,10 +248,48 @@ public class DeviceReadingTests : IClassFixture<ClockedSites>
     [Fact]
     public void NightReadingWritesHistoricalRecipe()
     {
-        string imei = NewDevice();
+        string imei = NewDevice(), other = NewDevice();
+        Reading(other, 25, DayClock);
         Assert.Equal("Sucesssucess", Reading(imei, 30, NightClock));
+        Assert.NotNull(Recipe("current_recipes", "recipe_id", other)); // other sites keep their recipes
         Assert.Null(Recipe("current_recipes", "recipe_id", imei));
         Assert.Equal($"Recent|30.00|40.00|{Amount}|{Time}", Recipe("historical_recipes",
             "concat_ws('|', status, moisture_content, refill_point, irrigation_amount, irrigation_time)", imei));
+        Reading(other, 30, NightClock); // its current recipe goes to history beside the night one
+        Assert.Null(Recipe("current_recipes", "recipe_id", other));
+        Assert.Equal(2L, Recipe("historical_recipes", "count(*)", other));
+    }
+
+    [Fact]
+    public void DayReadingBetweenMiddleAndMaturePhaseUsesMaturePhase()
+    {
+        string imei = NewDevice();
+        Sql($"UPDATE field_master SET planting_date = CURRENT_DATE - 70 WHERE field_name = '{imei}'"); // Kc 0.8, root depth 0.9
+        Assert.Equal("Sucesssucess", Reading(imei, 25, DayClock));
+        Assert.Equal("97.30|583.81", Recipe("current_recipes", "concat_ws('|', irrigation_amount, irrigation_time)", imei));
+    }
+
+    [Fact]
+    public void FailedForecastWritesNoRecipe()
+    {
+        string imei = NewDevice(), csv = Path.Combine(SiteFixture.Root, "stubs/Weather/forecasts.csv"), places = File.ReadAllText(csv);
+        clocked.At(DayClock);
+        File.WriteAllText(csv, ""); // no places: the stand-in answers success false
+        try { Assert.Equal("Response fail from API", Reading(imei, 25, DayClock)); }
+        finally { File.WriteAllText(csv, places); }
+        Assert.Null(Recipe("current_recipes", "recipe_id", imei));
+        Assert.Equal(0L, Sql($"SELECT count(*) FROM api_data WHERE imei = '{imei}'"));
+    }
+
+    [Fact]
+    public void SmallGridsOfTheDayGiveWayToTheDayBefore()
+    {
+        string imei = NewDevice(), day = "20010616";
+        clocked.Grid($"IDCKZSDAT0_{day}_dailyExposure.nc", "solar_exposure", "double", 10, false, true);
+        clocked.Grid($"IDCKZNDA90_tmin_mean_r005_{day}_{day}.nc", "tmin", "float", 10, true, true);
+        clocked.Grid($"IDCKZXDA90_tmax_mean_r005_{day}_{day}.nc", "tmax", "float", 10, true, true);
+        Assert.Equal("Sucesssucess", Reading(imei, 25, new DateTime(2001, 6, 16, 12, 0, 0)));
+        Assert.Equal($"{Amount}|{Time}|30.00|18.00|20.00", Recipe("current_recipes",
+            "concat_ws('|', irrigation_amount, irrigation_time, rtmax, rtmin, rsolarradiation)", imei));
     }
 }

@@ -61,12 +61,13 @@ public static class clsSolarRadiation
             FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
             if (info.Length < 4000000)
             {                
-               dblDailyExposure = clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
+               return clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
             }
 
             DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
             Variable DailyExposure = Data.Variables[0];
             Array DailyExposureData = DailyExposure.GetData();
+            Data.Dispose();
 
             dblDailyExposure = (double)DailyExposureData.GetValue(lat, lon);
 
@@ -98,7 +99,7 @@ public static class clsSolarRadiation
         catch
         {
             
-            return dblDailyExposure;
+            throw;
           
            
         }
@@ -154,12 +155,13 @@ public static class clsSolarRadiation
         FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
         if (info.Length < 700000)
         {
-            dblDailyExposure = clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
+            return clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
         }
 
         DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
         Variable DailyExposure = Data.Variables[1];
         Array DailyExposureData = DailyExposure.GetData();
+        Data.Dispose();
 
         dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
         if (dblDailyExposure < 0 && IntI < 5)
@@ -218,12 +220,13 @@ public static class clsSolarRadiation
         FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
         if (info.Length < 700000)
         {
-            dblDailyExposure = clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
+            return clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
         }
 
         DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
         Variable DailyExposure = Data.Variables[1];
         Array DailyExposureData = DailyExposure.GetData();
+        Data.Dispose();
 
         dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
         if (dblDailyExposure < 0 && IntI < 5)

@@ -73,7 +73,7 @@ public partial class PostData : MyDataPage
 
                     FunctionClassObj.ExecuteCommand("UPDATE Device_Master SET DeviceStatus=1 WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
 
-                    dtTemp = FunctionClassObj.GetData("SELECT Device_Master.Site_Id,Longitude,Latitude,Crop_Master.Crop_Id,REfill_Point, Output_Holes,Effictiv_Area,Irrigation_Flow,Planting_Date, Initial_Groth_Phase,Middle_Groth_Phase,Mature_Groth_Phase, Initial_Root_Depth,Middle_Root_Depth,Mature_Root_Depth, Coefficient_A,Coefficient_B,Coefficient_C,Depletion_Factor,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, CASE WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>=Mature_Groth_Phase THEN Mature_Crop_Coefficient END Crop_Coefficient, CASE  WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>=Mature_Groth_Phase THEN Mature_Root_Depth END Root_Depth, Soil_Type,Soil_Type_Master.Readily_Available_Water,Soil_Type_Master.Total_Available_Water FROM Device_Master  JOIN Site_Master ON Device_Master.Site_Id=Site_Master.Site_Id  JOIN Field_Master ON Field_Master.Site_Id=Device_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Irrigation_Type_Master ON Irrigation_Type_Master.Irrigation_Type_Id=Field_Master.Irrigation_Type_Id JOIN Soil_Type_Master ON Soil_Type_Master.Soil_Type_Id=Field_Master.Soil_Type_Id  WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                    dtTemp = FunctionClassObj.GetData("SELECT Device_Master.Site_Id,Longitude,Latitude,Crop_Master.Crop_Id,REfill_Point, Output_Holes,Effictiv_Area,Irrigation_Flow,Planting_Date, Initial_Groth_Phase,Middle_Groth_Phase,Mature_Groth_Phase, Initial_Root_Depth,Middle_Root_Depth,Mature_Root_Depth, Coefficient_A,Coefficient_B,Coefficient_C,Depletion_Factor,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, CASE WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Crop_Coefficient END Crop_Coefficient, CASE  WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Root_Depth END Root_Depth, Soil_Type,Soil_Type_Master.Readily_Available_Water,Soil_Type_Master.Total_Available_Water FROM Device_Master  JOIN Site_Master ON Device_Master.Site_Id=Site_Master.Site_Id  JOIN Field_Master ON Field_Master.Site_Id=Device_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Irrigation_Type_Master ON Irrigation_Type_Master.Irrigation_Type_Id=Field_Master.Irrigation_Type_Id JOIN Soil_Type_Master ON Soil_Type_Master.Soil_Type_Id=Field_Master.Soil_Type_Id  WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
                     if (dtTemp.Rows.Count > 0)
                     {
 
@@ -166,7 +166,9 @@ public partial class PostData : MyDataPage
                                 GetDeails(dtTemp);
                                 FunctionClassObj.ExecuteCommand("UPDATE Current_Recipes SET Moisture_Content=" + MoistureContent + ",Last_Update=DATEADD(HOUR,10,GETUTCDATE()) WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                 #region InsertHistoryOnly
-                                FunctionClassObj.ExecuteCommand("DELETE FROM Current_Recipes");
+                                FunctionClassObj.ExecuteCommand("INSERT INTO Historical_Recipes([Insertion_Date],[Moisture_Content],[Refill_Point],[Temprature],[RainFall],[Evapotranspiration],[Irrigation_Amount],[Irrigation_Time],[Status],[Site],last_update,dIMEI,rTmax,rTmin,rSolarRadiation) " +
+                                                                " SELECT [Insertion_Date],[Moisture_Content],[Refill_Point],[Temprature],[RainFall],[Evapotranspiration],[Irrigation_Amount],[Irrigation_Time],[Status],[Site],last_update,dIMEI,rTmax,rTmin,rSolarRadiation FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
+                                FunctionClassObj.ExecuteCommand("DELETE FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                 FunctionClassObj.ExecuteCommand("INSERT INTO Historical_Recipes(Insertion_Date,Moisture_Content,Refill_Point,Temprature,RainFall,Evapotranspiration,Irrigation_Amount,Irrigation_Time,Status,Site,Last_Update,dIMEI,rTmax,rTmin,rSolarRadiation)"
                                         + "VALUES(DATEADD(HOUR,10,GETUTCDATE())," + MoistureContent + "," + Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) + "," + T + "," + RainFall + "," + FinalETo + "," + IrrigationAmount + "," + IrrigationTime + ",'Recent','" + dtTemp.Rows[0]["Site_Id"].ToString() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'," + Tmax + "," + Tmin + "," + Rs + ")");
                                 #endregion
@@ -281,11 +283,13 @@ public partial class PostData : MyDataPage
         StreamReader streamReader = null;
         string uri = "http://api.aerisapi.com/forecasts/closest?p=" + latitude + "," + longitude + "&limit=1&client_id=YOUR_CLIENT_ID&client_secret=YOUR_CLIENT_SECRET";
         HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(uri);
-        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-        streamReader = new StreamReader(response.GetResponseStream());
-        responseFromServer = streamReader.ReadToEnd();
-        streamReader.Close();
-        response.Close();
+        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+        {
+            streamReader = new StreamReader(response.GetResponseStream());
+            responseFromServer = streamReader.ReadToEnd();
+            streamReader.Close();
+            response.Close();
+        }
 
         RootObject json = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
 
@@ -300,7 +304,7 @@ public partial class PostData : MyDataPage
         }
         else
         {
-            APILog("Response fail from API");
+            throw new Exception("Response fail from API");
         }
     }
 
