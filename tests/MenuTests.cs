@@ -81,7 +81,7 @@ public class MenuTests
     public void WithoutASessionEachMasterPageSendsToLogin()
     {
         using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(SiteFixture.BaseUrl) };
-        foreach (string page in new[] { "changepassword.aspx", "home.aspx", "UnAuthorize.aspx" })
+        foreach (string page in new[] { "changepassword.aspx", "home.aspx", "UnAuthorize.aspx", "Site.aspx", "DeviceStatus.aspx", "fieldstatus.aspx", "RecipeStatus.aspx", "ViewMap.aspx" })
         {
             var response = client.GetAsync(page).Result;
             Assert.EndsWith("/Login.aspx", response.Headers.Location.ToString());

@@ -118,6 +118,12 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
 	protected global::System.Web.UI.WebControls.Label lblView;
 
     protected void Page_Load(object sender, System.EventArgs e) {
+        if (Session["UserId"] == null) {
+            // Passing false does not end the response, so the return is what keeps the queries
+            // from running without a session.
+            Response.Redirect("Login.aspx", false);
+            return;
+        }
         // Postbacks rebind through GType_SelectedIndexChanged instead, so binding here again would
         // override the chosen view.
         if (IsPostBack) {

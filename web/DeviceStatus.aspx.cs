@@ -14,6 +14,13 @@ public partial class DeviceStatus : MyDataPage
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["UserId"] == null)
+        {
+            // Passing false does not end the response, so the return is what keeps the queries
+            // from running without a session.
+            Response.Redirect("Login.aspx", false);
+            return;
+        }
         ShowError.Visible = false;
         Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
         if (!IsPostBack)

@@ -29,6 +29,13 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["UserId"] == null)
+        {
+            // Passing false does not end the response, so the return is what keeps the queries
+            // from running without a session.
+            Response.Redirect("Login.aspx", false);
+            return;
+        }
         ShowError.Visible = false;
         Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
         if (!IsPostBack)

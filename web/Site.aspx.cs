@@ -87,6 +87,13 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["UserId"] == null)
+        {
+            // Passing false does not end the response, so the return is what keeps the queries
+            // from running without a session.
+            Response.Redirect("Login.aspx", false);
+            return;
+        }
         TableName = "Site_Master";
         TableOrderBy = "Site_Name";
 

@@ -26,6 +26,13 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["UserId"] == null)
+        {
+            // Passing false does not end the response, so the return is what keeps the queries
+            // from running without a session.
+            Response.Redirect("Login.aspx", false);
+            return;
+        }
         // The error panel is hidden on every request and shown again only when a search returns no
         // rows.
         ShowError.Visible = false;
