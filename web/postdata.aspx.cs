@@ -288,7 +288,6 @@ public partial class PostData : MyDataPage
             streamReader = new StreamReader(response.GetResponseStream());
             responseFromServer = streamReader.ReadToEnd();
             streamReader.Close();
-            response.Close();
         }
 
         RootObject json = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
