@@ -11,7 +11,7 @@ using System.Data.SqlClient;
 
 public partial class DashBoardMaster : System.Web.UI.MasterPage
 {
-    private FunciotnClass functionClassObj = new FunciotnClass();
+    private FunctionClass functionClassObj = new FunctionClass();
     private DataTable dtTemp = new DataTable();
     private DataTable dt = new DataTable();
     private string sqlString = "";

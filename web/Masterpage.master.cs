@@ -18,7 +18,7 @@ using System.Net.Mail;
 
 public partial class Administrator_MasterPage : System.Web.UI.MasterPage
 {
-    FunciotnClass functionClassObj = new FunciotnClass();
+    FunctionClass functionClassObj = new FunctionClass();
     DataTable dtTemp = new DataTable();
     DataTable dt = new DataTable();
     string sqlString = "";

@@ -12,7 +12,7 @@ using System.Web.UI.WebControls;
 /// </summary>
 public class MyDataPage : System.Web.UI.Page
 {
-    public FunciotnClass FunctionClassObj = new FunciotnClass();
+    public FunctionClass FunctionClassObj = new FunctionClass();
     public DataTable dtMain = new DataTable();
     public DataTable dtTemp = new DataTable();
     public string TableName = "";

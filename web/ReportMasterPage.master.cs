@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class ReportMasterPage : System.Web.UI.MasterPage
 {
-    FunciotnClass functionClassObj = new FunciotnClass();  
+    FunctionClass functionClassObj = new FunctionClass();  
     DataTable dtTemp = new DataTable();
     DataTable dt = new DataTable();
     string sqlString = "";

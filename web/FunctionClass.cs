@@ -11,7 +11,7 @@ using System.Web.UI.WebControls;
 /// Data access over the site's connection string, and the conversions and list helpers that the
 /// pages share.
 /// </summary>
-public class FunciotnClass
+public class FunctionClass
 {
     private readonly string connectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
 
