@@ -57,7 +57,7 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
         foreach (ListItem li in Client_Name.Items)
         {
             // Items whose value is not a positive number are never collected.
-            if (FunctionClassObj.StringToInt(li.Value.ToString()) > 0 && li.Selected == true)
+            if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
                 CollectIds = CollectIds + "," + li.Value;
             }
@@ -68,7 +68,7 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
 
         foreach (ListItem li in Site_Name.Items)
         {
-            if (FunctionClassObj.StringToInt(li.Value.ToString()) > 0 && li.Selected == true)
+            if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
                 CollectIds1 = CollectIds1 + "," + li.Value;
             }
@@ -112,10 +112,10 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
 
         foreach (ListItem li in Client_Name.Items)
         {
-            if (FunctionClassObj.StringToInt(li.Value.ToString()) > 0 && li.Selected == true)
+            if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
                 // The parsed integer is appended, not the raw item value.
-                CollectIds = CollectIds + "," + FunctionClassObj.StringToInt(li.Value.ToString());
+                CollectIds = CollectIds + "," + FunctionClassObj.StringToInt(li.Value);
             }
         }
 
@@ -127,7 +127,7 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
         {
             foreach (ListItem li in Site_Name.Items)
             {
-                if (li.Value.ToString() != "0")
+                if (li.Value != "0")
                 {
                     li.Selected = true;
                 }

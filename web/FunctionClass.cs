@@ -86,14 +86,12 @@ public class FunctionClass
     /// <summary>Fills a list from a query (first column the value, second the text) after a "--Select--" item valued "0".</summary>
     public void BindDropDown(ref DropDownList list, string sql)
     {
-        ListControl control = list;
-        Bind(control, sql);
+        Bind(list, sql);
     }
 
     public void BindListBox(ref ListBox list, string sql)
     {
-        ListControl control = list;
-        Bind(control, sql);
+        Bind(list, sql);
     }
 
     private void Bind(ListControl list, string sql)

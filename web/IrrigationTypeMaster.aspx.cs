@@ -349,7 +349,7 @@ public partial class IrrigationTypeMaster : MyDataPage
                     Query = Query + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
                 }
 
-                if (ddSearch1.SelectedValue.ToString() != "--Select--")
+                if (ddSearch1.SelectedValue != "--Select--")
                 {
 
                     Query = Query + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";

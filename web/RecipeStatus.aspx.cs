@@ -117,15 +117,15 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
         // below join no Device_Master, so client and site are matched on Site_Master.
         if (Client_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Site_Master.Client_ID=" + ToSqlId(Client_Name.SelectedValue) + "";
+            DynQuery += " AND Site_Master.Client_ID=" + ToSqlId(Client_Name.SelectedValue);
         }
         if (Site_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Site_Master.Site_ID=" + ToSqlId(Site_Name.SelectedValue) + "";
+            DynQuery += " AND Site_Master.Site_ID=" + ToSqlId(Site_Name.SelectedValue);
         }
         if (Crop_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Crop_MASTER.Crop_ID=" + ToSqlId(Crop_Name.SelectedValue) + "";
+            DynQuery += " AND Crop_MASTER.Crop_ID=" + ToSqlId(Crop_Name.SelectedValue);
         }
 
 
@@ -138,7 +138,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
             Faulty_Devices.Text = FunctionClassObj.ExecuteScalarString("SELECT COUNT(*) FROM Current_Recipes WHERE Status='Critical'");
             dtTemp = FunctionClassObj.GetData("SELECT CONVERT(VARCHAR,Insertion_Date,103)+' '+CONVERT(VARCHAR,Insertion_Date,108) GenerateTime,CONVERT(VARCHAR,Last_Update,103)+' '+CONVERT(VARCHAR,Last_Update,108)Last_Update,Field_Id,Irrigation_Amount,Irrigation_Time,Client_Name,Site_Name,Crop_Name,Convert(VARCHAR,Field_Master.REfill_Point)+'%' REfill_Point ,Convert(VARCHAR,Moisture_Content)+'%' Current_Refill_Point,Current_Recipes.Status,rTmax,rTmin,rSolarRadiation,Evapotranspiration ETo FROM Current_Recipes " +
                   " JOIN Site_Master ON Current_Recipes.Site=Site_Master.Site_Id JOIN Client_Master ON Site_Master.Client_Id=Client_Master.Client_Id " +
-                  " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE 1=1 " + DynQuery + " ORDER BY " + Sort_Direction + "");
+                  " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE 1=1 " + DynQuery + " ORDER BY " + Sort_Direction);
             // The result is kept in ViewState so that paging can rebind without querying again.
             ViewState["dtSearchDev"] = dtTemp;
         }
@@ -149,7 +149,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
                 " JOIN Site_Master ON Current_Recipes.Site=Site_Master.Site_Id JOIN Client_Master ON Site_Master.Client_Id=Client_Master.Client_Id " +
                 " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id " +
                 " WHERE 1=1 " + DynQuery + " AND Group_Id IN (" + Session["UserGroup"].ToString() + ") " +
-                " ORDER BY " + Sort_Direction + "");
+                " ORDER BY " + Sort_Direction);
             ViewState["dtSearchDev"] = dtTemp;
             // This is the row count, not the critical count. It stays only when no rows are found,
             // which makes it 0.

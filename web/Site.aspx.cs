@@ -195,17 +195,17 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 }
 
                 // check  used in User Group or not
-                if ((int)FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Group_Site Where Site_Id=" + lblUniqueId.Text) > 0)
+                if (FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Group_Site Where Site_Id=" + lblUniqueId.Text) > 0)
                 {
                     Master.DisplayError("You can't delete This Site because it is used in User Group !");
                     return;
                 }
-                if ((int)FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Field_Master Where Site_Id=" + lblUniqueId.Text) > 0)
+                if (FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Field_Master Where Site_Id=" + lblUniqueId.Text) > 0)
                 {
                     Master.DisplayError("You can't delete This Site because it is used in Field Master!");
                     return;
                 }
-                if ((int)FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Device_Master Where Site_Id=" + lblUniqueId.Text) > 0)
+                if (FunctionClassObj.ExecuteScalar("SELECT COUNT(*) FROM Device_Master Where Site_Id=" + lblUniqueId.Text) > 0)
                 {
                     Master.DisplayError("You can't delete This Site because it is used in Device Master!");
                     return;
@@ -430,7 +430,7 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                 //Query 
                 strSQLCommand = @"SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnList + " FROM " + TableName + " JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id) " + TableName;
             else // for other users
-                strSQLCommand = @"SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnList + " FROM " + TableName + " JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id WHERE Group_Id IN (" + Session["UserGroup"].ToString() + ")) " + TableName + "" ;
+                strSQLCommand = @"SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnList + " FROM " + TableName + " JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id WHERE Group_Id IN (" + Session["UserGroup"].ToString() + ")) " + TableName;
             //Condition
             if (txtSearch.Text != string.Empty && ddSearch.SelectedValue != "--Select--")
             {
@@ -457,7 +457,7 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                     else
                         strSQLCommand = strSQLCommand + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
                 }
-                if (ddSearch1.SelectedValue.ToString() != "--Select--")
+                if (ddSearch1.SelectedValue != "--Select--")
                 {
 
                     strSQLCommand = strSQLCommand + " " + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";

@@ -449,7 +449,7 @@ public partial class UserMaster : MyDataPage
             {
                 strSearch = strSearch + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
             }
-            if (ddSearch1.SelectedValue.ToString() != "--Select--")
+            if (ddSearch1.SelectedValue != "--Select--")
             {
                 strSearch = strSearch + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";
                 if (ddSearch1.SelectedValue.Substring(0, 1) == "n")

@@ -25,7 +25,7 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
     ///</remarks>
     protected System.Web.HttpApplication ApplicationInstance {
         get {
-            return ((System.Web.HttpApplication)(this.Context.ApplicationInstance));
+            return this.Context.ApplicationInstance;
         }
     }
 
@@ -249,7 +249,7 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
     protected void GType_SelectedIndexChanged(object sender, System.EventArgs e) {
         // The selected value is passed through unchanged. It only matches a view when it is
         // exactly "Device", "Site", "Recipe" or "Field".
-        GetMapData(GType.SelectedValue.ToString());
+        GetMapData(GType.SelectedValue);
     }
 
     /// <summary>

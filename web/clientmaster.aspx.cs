@@ -344,7 +344,7 @@ public partial class ClientMaster : MyDataPage
 
 
             string strSql = "SELECT * " +
-                                "FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + strFields + " FROM " + TableName + ") " + TableName + "";
+                                "FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + strFields + " FROM " + TableName + ") " + TableName;
 
             if (txtSearch.Text != string.Empty && ddSearch.SelectedValue != "--Select--")
             {
@@ -378,7 +378,7 @@ public partial class ClientMaster : MyDataPage
                     strSql = strSql + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
                 }
 
-                if (ddSearch1.SelectedValue.ToString() != "--Select--")
+                if (ddSearch1.SelectedValue != "--Select--")
                 {
 
                     strSql = strSql + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";

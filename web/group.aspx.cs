@@ -308,7 +308,7 @@ public partial class GroupMaster : MyDataPage
                    strSQL = strSQL + " Like '%" + txtSearch.Text.Trim().Replace("'", "") + "%' ";
                else
                    strSQL = strSQL + " " + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
-               if (ddSearch1.SelectedValue.ToString() != "--Select--")
+               if (ddSearch1.SelectedValue != "--Select--")
                {
                    strSQL = strSQL + " " + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";
                    if (ddSearch1.SelectedValue.Substring(0, 1) == "n" && !FunctionClassObj.IsDecimal(txtSearch1.Text.Trim()))

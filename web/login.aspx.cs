@@ -23,7 +23,7 @@ public class Login : MyDataPage, System.Web.SessionState.IRequiresSessionState
     }
     protected HttpApplication ApplicationInstance
     {
-        get { return (HttpApplication)this.Context.ApplicationInstance; }
+        get { return this.Context.ApplicationInstance; }
     }
     protected void Page_Load(object sender, EventArgs e)
     {

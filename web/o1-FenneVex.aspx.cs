@@ -87,9 +87,9 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
             FunctionClassObj.BindDropDown(ref this.Irrigation_Type_Id, "SELECT Irrigation_Type_Id,Irrigation_Type FROM Irrigation_Type_Master ORDER BY Irrigation_Type");
 
            
-            if (Request.QueryString["Fid"] != null && Request.QueryString["Fid"].ToString() != "")
+            if (Request.QueryString["Fid"] != null && Request.QueryString["Fid"] != "")
             {
-                lblCurrentPosition.Text = FunctionClassObj.ExecuteScalarString("SELECT SrNo FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo,* FROM " + TableName + ") " + TableName + " WHERE Field_ID=" + FunctionClassObj.StringToInt(Request.QueryString["FID"].ToString()));
+                lblCurrentPosition.Text = FunctionClassObj.ExecuteScalarString("SELECT SrNo FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo,* FROM " + TableName + ") " + TableName + " WHERE Field_ID=" + FunctionClassObj.StringToInt(Request.QueryString["FID"]));
                 currentPosition = Convert.ToInt32(lblCurrentPosition.Text);
                 GetData();
                 DisplayData();
@@ -379,7 +379,7 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                 else
                     sql = sql + Search_Opr1.SelectedValue + " '" + txtSearch.Text.Trim().Replace("'", "") + "' ";
 
-                if (ddSearch1.SelectedValue.ToString() != "--Select--")
+                if (ddSearch1.SelectedValue != "--Select--")
                 {
                     sql = sql + RadioButtonList1.SelectedValue + " [" + ddSearch1.SelectedItem.Text + "]";
 

@@ -37,23 +37,23 @@ public partial class PostData : MyDataPage
             try
             {
                 #region Querystring Parametres Count Check
-                if (Request.QueryString["IMEI"] == null || Request.QueryString["IMEI"].ToString() == "")
+                if (Request.QueryString["IMEI"] == null || Request.QueryString["IMEI"] == "")
                 {
                     Response.Write("IMEI Required !!");
                 }
-                else if (Request.QueryString["Bus1"] == null || Request.QueryString["Bus1"].ToString() == "")
+                else if (Request.QueryString["Bus1"] == null || Request.QueryString["Bus1"] == "")
                 {
                     Response.Write("Bus1 Required !!");
                 }
-                else if (Request.QueryString["Bus2"] == null || Request.QueryString["Bus2"].ToString() == "")
+                else if (Request.QueryString["Bus2"] == null || Request.QueryString["Bus2"] == "")
                 {
                     Response.Write("Bus2 Required !!");
                 }
-                else if (Request.QueryString["Bus3"] == null || Request.QueryString["Bus3"].ToString() == "")
+                else if (Request.QueryString["Bus3"] == null || Request.QueryString["Bus3"] == "")
                 {
                     Response.Write("Bus3 Required !!");
                 }
-                else if (Request.QueryString["Bus4"] == null || Request.QueryString["Bus4"].ToString() == "")
+                else if (Request.QueryString["Bus4"] == null || Request.QueryString["Bus4"] == "")
                 {
                     Response.Write("Bus4 Required !!");
                 }
@@ -63,7 +63,7 @@ public partial class PostData : MyDataPage
 
 
                     #region checking IMEI exist Or not
-                    int IMEIC = FunctionClassObj.ExecuteScalar("SELECT 1 FROM Device_Master WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                    int IMEIC = FunctionClassObj.ExecuteScalar("SELECT 1 FROM Device_Master WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                     if (IMEIC <= 0)
                     {
                         APILog("IMEI dose not exist!!");
@@ -71,46 +71,46 @@ public partial class PostData : MyDataPage
                     }
                     #endregion
 
-                    FunctionClassObj.ExecuteCommand("UPDATE Device_Master SET DeviceStatus=1 WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                    FunctionClassObj.ExecuteCommand("UPDATE Device_Master SET DeviceStatus=1 WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
 
-                    dtTemp = FunctionClassObj.GetData("SELECT Device_Master.Site_Id,Longitude,Latitude,Crop_Master.Crop_Id,REfill_Point, Output_Holes,Effictiv_Area,Irrigation_Flow,Planting_Date, Initial_Groth_Phase,Middle_Groth_Phase,Mature_Groth_Phase, Initial_Root_Depth,Middle_Root_Depth,Mature_Root_Depth, Coefficient_A,Coefficient_B,Coefficient_C,Depletion_Factor,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, CASE WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Crop_Coefficient END Crop_Coefficient, CASE  WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Root_Depth END Root_Depth, Soil_Type,Soil_Type_Master.Readily_Available_Water,Soil_Type_Master.Total_Available_Water FROM Device_Master  JOIN Site_Master ON Device_Master.Site_Id=Site_Master.Site_Id  JOIN Field_Master ON Field_Master.Site_Id=Device_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Irrigation_Type_Master ON Irrigation_Type_Master.Irrigation_Type_Id=Field_Master.Irrigation_Type_Id JOIN Soil_Type_Master ON Soil_Type_Master.Soil_Type_Id=Field_Master.Soil_Type_Id  WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                    dtTemp = FunctionClassObj.GetData("SELECT Device_Master.Site_Id,Longitude,Latitude,Crop_Master.Crop_Id,REfill_Point, Output_Holes,Effictiv_Area,Irrigation_Flow,Planting_Date, Initial_Groth_Phase,Middle_Groth_Phase,Mature_Groth_Phase, Initial_Root_Depth,Middle_Root_Depth,Mature_Root_Depth, Coefficient_A,Coefficient_B,Coefficient_C,Depletion_Factor,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, CASE WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Crop_Coefficient WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Crop_Coefficient END Crop_Coefficient, CASE  WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Initial_Groth_Phase THEN Initial_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Initial_Groth_Phase AND DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))<=Middle_Groth_Phase THEN Middle_Root_Depth WHEN DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))>Middle_Groth_Phase THEN Mature_Root_Depth END Root_Depth, Soil_Type,Soil_Type_Master.Readily_Available_Water,Soil_Type_Master.Total_Available_Water FROM Device_Master  JOIN Site_Master ON Device_Master.Site_Id=Site_Master.Site_Id  JOIN Field_Master ON Field_Master.Site_Id=Device_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Irrigation_Type_Master ON Irrigation_Type_Master.Irrigation_Type_Id=Field_Master.Irrigation_Type_Id JOIN Soil_Type_Master ON Soil_Type_Master.Soil_Type_Id=Field_Master.Soil_Type_Id  WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                     if (dtTemp.Rows.Count > 0)
                     {
 
                         #region Insert Current Data
 
 
-                        int count = FunctionClassObj.ExecuteScalar("SELECT 1 FROM Device_Current_Data  WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                        int count = FunctionClassObj.ExecuteScalar("SELECT 1 FROM Device_Current_Data  WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                         if (count <= 0)
                         {
                             FunctionClassObj.ExecuteCommand("INSERT Device_Current_Data (IMEI,Bus_1_Reading,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Site,Insertion_Date) "
-                                                             + "VALUES ('" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "','" + Request.QueryString["Bus1"].ToString().Replace("'", "''") + "','" + Request.QueryString["Bus2"].ToString().Replace("'", "''") + "','" + Request.QueryString["Bus3"].ToString().Replace("'", "''") + "','" + Request.QueryString["Bus4"].ToString().Replace("'", "''")
+                                                             + "VALUES ('" + Request.QueryString["IMEI"].Replace("'", "''") + "','" + Request.QueryString["Bus1"].Replace("'", "''") + "','" + Request.QueryString["Bus2"].Replace("'", "''") + "','" + Request.QueryString["Bus3"].Replace("'", "''") + "','" + Request.QueryString["Bus4"].Replace("'", "''")
                                                              + "'," + dtTemp.Rows[0]["Site_Id"].ToString() + ",DATEADD(HOUR,10,GETUTCDATE()))");
 
                         }
                         else
                         {
-                            FunctionClassObj.ExecuteCommand("UPDATE Device_Current_Data SET IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "',"
-                                                + "Bus_1_Reading='" + Request.QueryString["Bus1"].ToString().Replace("'", "''") + "',"
-                                                + "Bus_2_Reading='" + Request.QueryString["Bus2"].ToString().Replace("'", "''") + "',"
-                                                 + "Bus_3_Reading='" + Request.QueryString["Bus3"].ToString().Replace("'", "''") + "',"
-                                                + "Bus_4_Reading='" + Request.QueryString["Bus4"].ToString().Replace("'", "''") + "',"
+                            FunctionClassObj.ExecuteCommand("UPDATE Device_Current_Data SET IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "',"
+                                                + "Bus_1_Reading='" + Request.QueryString["Bus1"].Replace("'", "''") + "',"
+                                                + "Bus_2_Reading='" + Request.QueryString["Bus2"].Replace("'", "''") + "',"
+                                                 + "Bus_3_Reading='" + Request.QueryString["Bus3"].Replace("'", "''") + "',"
+                                                + "Bus_4_Reading='" + Request.QueryString["Bus4"].Replace("'", "''") + "',"
                                                  + "Site=" + dtTemp.Rows[0]["Site_Id"].ToString() + ","
                                                 + "Insertion_Date=DATEADD(HOUR,10,GETUTCDATE()) "
-                                                 + "WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                                                 + "WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                         }
                         #endregion
 
                         #region Update DeviceStatus active/inactive according to Moisture Content
 
-                        MoistureContent = Convert.ToDouble(Request.QueryString["Bus1"].ToString().Replace("'", "''"));
+                        MoistureContent = Convert.ToDouble(Request.QueryString["Bus1"].Replace("'", "''"));
                         if (MoistureContent < 0)
                         {
-                            FunctionClassObj.ExecuteCommand("Update Device_Master Set DeviceStatus=NULL WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                            FunctionClassObj.ExecuteCommand("Update Device_Master Set DeviceStatus=NULL WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                         }
                         else
                         {
-                            FunctionClassObj.ExecuteCommand("Update Device_Master Set DeviceStatus=1 WHERE IMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'");
+                            FunctionClassObj.ExecuteCommand("Update Device_Master Set DeviceStatus=1 WHERE IMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "'");
                             
                         }
                         #endregion
@@ -135,7 +135,7 @@ public partial class PostData : MyDataPage
                                     if (FunctionClassObj.ExecuteScalar("SELECT 1 FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString()) <= 0)
                                     {
                                         FunctionClassObj.ExecuteCommand("INSERT INTO Current_Recipes(Insertion_Date,Moisture_Content,Refill_Point,Temprature,RainFall,Evapotranspiration,Irrigation_Amount,Irrigation_Time,Status,Site,Last_Update,dIMEI,rTmax,rTmin,rSolarRadiation)"
-                                                    + "VALUES(DATEADD(HOUR,10,GETUTCDATE())," + MoistureContent + "," + Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) + "," + T + "," + RainFall + "," + FinalETo + "," + IrrigationAmount + "," + IrrigationTime + ",'Recent','" + dtTemp.Rows[0]["Site_Id"].ToString() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'," + Tmax + "," + Tmin + "," + Rs + ")");
+                                                    + "VALUES(DATEADD(HOUR,10,GETUTCDATE())," + MoistureContent + "," + Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) + "," + T + "," + RainFall + "," + FinalETo + "," + IrrigationAmount + "," + IrrigationTime + ",'Recent','" + dtTemp.Rows[0]["Site_Id"].ToString() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + Tmax + "," + Tmin + "," + Rs + ")");
                                         APILog("Sucess");
                                     }
 
@@ -144,7 +144,7 @@ public partial class PostData : MyDataPage
                                         string Status = FunctionClassObj.ExecuteScalarString("SELECT CASE  WHEN DATEDIFF(MI,Insertion_Date,DATEADD(HOUR,10,GETUTCDATE()))<=20 AND DATEDIFF(MI,Insertion_Date,DATEADD(HOUR,10,GETUTCDATE()))>=10 THEN 'Caution' WHEN DATEDIFF(MI,Insertion_Date,DATEADD(HOUR,10,GETUTCDATE()))>20  THEN 'Critical' ELSE 'Recent' END  FROM Current_Recipes WHERE Site =" + dtTemp.Rows[0]["Site_Id"].ToString());
                                         string StatusQuery = "Status='" + Status + "',";
 
-                                        FunctionClassObj.ExecuteCommand("UPDATE Current_Recipes SET " + StatusQuery + " Moisture_Content=" + MoistureContent + ",Last_Update=DATEADD(HOUR,10,GETUTCDATE()),Temprature=" + T + ",RainFall=" + RainFall + ",Evapotranspiration=" + FinalETo + ",Irrigation_Amount=" + IrrigationAmount + ",Irrigation_Time=" + IrrigationTime + ",dIMEI='" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "',rTmax=" + Tmax + ",rTmin=" + Tmin + ",rSolarRadiation=" + Rs + " WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
+                                        FunctionClassObj.ExecuteCommand("UPDATE Current_Recipes SET " + StatusQuery + " Moisture_Content=" + MoistureContent + ",Last_Update=DATEADD(HOUR,10,GETUTCDATE()),Temprature=" + T + ",RainFall=" + RainFall + ",Evapotranspiration=" + FinalETo + ",Irrigation_Amount=" + IrrigationAmount + ",Irrigation_Time=" + IrrigationTime + ",dIMEI='" + Request.QueryString["IMEI"].Replace("'", "''") + "',rTmax=" + Tmax + ",rTmin=" + Tmin + ",rSolarRadiation=" + Rs + " WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                         APILog("Sucess");
                                     }
 
@@ -170,7 +170,7 @@ public partial class PostData : MyDataPage
                                                                 " SELECT [Insertion_Date],[Moisture_Content],[Refill_Point],[Temprature],[RainFall],[Evapotranspiration],[Irrigation_Amount],[Irrigation_Time],[Status],[Site],last_update,dIMEI,rTmax,rTmin,rSolarRadiation FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                 FunctionClassObj.ExecuteCommand("DELETE FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                 FunctionClassObj.ExecuteCommand("INSERT INTO Historical_Recipes(Insertion_Date,Moisture_Content,Refill_Point,Temprature,RainFall,Evapotranspiration,Irrigation_Amount,Irrigation_Time,Status,Site,Last_Update,dIMEI,rTmax,rTmin,rSolarRadiation)"
-                                        + "VALUES(DATEADD(HOUR,10,GETUTCDATE())," + MoistureContent + "," + Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) + "," + T + "," + RainFall + "," + FinalETo + "," + IrrigationAmount + "," + IrrigationTime + ",'Recent','" + dtTemp.Rows[0]["Site_Id"].ToString() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'," + Tmax + "," + Tmin + "," + Rs + ")");
+                                        + "VALUES(DATEADD(HOUR,10,GETUTCDATE())," + MoistureContent + "," + Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) + "," + T + "," + RainFall + "," + FinalETo + "," + IrrigationAmount + "," + IrrigationTime + ",'Recent','" + dtTemp.Rows[0]["Site_Id"].ToString() + "',DATEADD(HOUR,10,GETUTCDATE()),'" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + Tmax + "," + Tmin + "," + Rs + ")");
                                 #endregion
                                 APILog("Sucess");
                             }
@@ -255,7 +255,7 @@ public partial class PostData : MyDataPage
         Arr[2] = 0;
         FinalETo = Arr.Max();
         //insert into Eto
-        FunctionClassObj.ExecuteCommand("insert into api_data( IMEI,[Temp],[Rh],[Pressure],[RainFall],[Tmax],[Tmin],[SolarRadiation],[TurcEto],[TaylorEto],BOMEto,[Date]) VALUES('" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "'," + T + "," + RH + "," + P + "," + RainFall + "," + Tmax + "," + Tmin + "," + Rs + "," + Arr[0] + "," + Arr[1] + "," + Arr[2] + ",DATEADD(HOUR,10,GETUTCDATE()))");
+        FunctionClassObj.ExecuteCommand("insert into api_data( IMEI,[Temp],[Rh],[Pressure],[RainFall],[Tmax],[Tmin],[SolarRadiation],[TurcEto],[TaylorEto],BOMEto,[Date]) VALUES('" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + T + "," + RH + "," + P + "," + RainFall + "," + Tmax + "," + Tmin + "," + Rs + "," + Arr[0] + "," + Arr[1] + "," + Arr[2] + ",DATEADD(HOUR,10,GETUTCDATE()))");
 
         
         IrrigationAmount = ((FinalETo * Convert.ToDouble(dT.Rows[0]["Crop_Coefficient"])) + (Convert.ToDouble(dT.Rows[0]["Total_Available_Water"]) * Convert.ToDouble(dtTemp.Rows[0]["Depletion_Factor"]) * Convert.ToDouble(dT.Rows[0]["Root_Depth"]))) * Convert.ToDouble(dT.Rows[0]["Effictiv_Area"]);
@@ -273,7 +273,7 @@ public partial class PostData : MyDataPage
             msg = msg.Substring(0, 498);
         }
 
-        FunctionClassObj.ExecuteCommand("INSERT INTO API_LOG (IMEI,Log_Date,Log_Desc) VALUES('" + Request.QueryString["IMEI"].ToString().Replace("'", "''") + "',DATEADD(HOUR,10,GETUTCDATE()),'" + msg.Replace("'", "''") + "')");
+        FunctionClassObj.ExecuteCommand("INSERT INTO API_LOG (IMEI,Log_Date,Log_Desc) VALUES('" + Request.QueryString["IMEI"].Replace("'", "''") + "',DATEADD(HOUR,10,GETUTCDATE()),'" + msg.Replace("'", "''") + "')");
         Response.Write(msg);
     }
 
