@@ -348,7 +348,6 @@ public class CropMaster : MyDataPage, IRequiresSessionState
         try
         {
             string Fields = string.Empty;
-            int empty = 0;
             for (int i = 0; i < ddSearch.Items.Count; i++)
             {
                 if (ddSearch.Items[i].Value != "--Select--")
@@ -357,7 +356,6 @@ public class CropMaster : MyDataPage, IRequiresSessionState
                         Fields = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     else
                         Fields = Fields + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
-                    empty++;
                 }
             }
             string strQuery = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + Fields + " FROM " + TableName + ") " + TableName;

@@ -14,7 +14,6 @@ public partial class DashBoardMaster : System.Web.UI.MasterPage
     private FunctionClass functionClassObj = new FunctionClass();
     private DataTable dtTemp = new DataTable();
     private DataTable dt = new DataTable();
-    private string sqlString = "";
 
     protected void Page_Load(object sender, EventArgs e)
     {

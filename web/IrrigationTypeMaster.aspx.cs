@@ -300,7 +300,6 @@ public partial class IrrigationTypeMaster : MyDataPage
         try
         {
             string columnName = string.Empty;
-            int count = 0;
             // First of all concat selected display Fields with comma in between to use in SQL Query
 
             for (int i = 0; i < ddSearch.Items.Count; i++)
@@ -311,7 +310,6 @@ public partial class IrrigationTypeMaster : MyDataPage
                         columnName = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     else
                         columnName = columnName + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
-                    count++;
                 }
             }
             string Query = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnName + " FROM " + TableName + ") " + TableName;

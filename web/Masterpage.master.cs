@@ -8,9 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.IO;
 using System.Data.SqlClient;
-using System.Web.UI.WebControls;
-using System.Web.UI;
-using System.Web.Security;
 using System.Web.Profile;
 using System.Security.Cryptography;
 using System.Net.Mail;
@@ -21,7 +18,6 @@ public partial class Administrator_MasterPage : System.Web.UI.MasterPage
     FunctionClass functionClassObj = new FunctionClass();
     DataTable dtTemp = new DataTable();
     DataTable dt = new DataTable();
-    string sqlString = "";
 
     /// <summary>
     /// Runs on every request for any page using this master; an empty session sends the visitor to

@@ -12,7 +12,6 @@ public partial class ReportMasterPage : System.Web.UI.MasterPage
     FunctionClass functionClassObj = new FunctionClass();  
     DataTable dtTemp = new DataTable();
     DataTable dt = new DataTable();
-    string sqlString = "";
 
     /// <summary>
     /// Runs on every request, postbacks included, so the menu is re-read and rebound each time; the

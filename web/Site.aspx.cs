@@ -404,7 +404,6 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
         try
         {
             string columnList = string.Empty;
-            int colCount = 0;
 
             for (int i = 0; i < ddSearch.Items.Count; i++)
             {
@@ -420,7 +419,6 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
                         //Other Column Name which is not Select
                         columnList = columnList + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     }
-                    colCount = colCount + 1;
 
                 }
             }

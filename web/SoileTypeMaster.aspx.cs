@@ -283,7 +283,6 @@ public partial class SoilTypeMaster : MyDataPage
         try
         {
             string ds1 = string.Empty;
-            int i = 0;
             for (int j = 0; j < ddSearch.Items.Count; j++)
             {
                 if (ddSearch.Items[j].Value != "--Select--")
@@ -296,7 +295,6 @@ public partial class SoilTypeMaster : MyDataPage
                     {
                         ds1 = ds1 + ", " + ddSearch.Items[j].Value.Substring(1) + " [" + ddSearch.Items[j].Text + "]";
                     }
-                    i = i + 1;
                 }
             }
 

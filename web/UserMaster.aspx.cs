@@ -398,7 +398,6 @@ public partial class UserMaster : MyDataPage
         try
 	    {
         string SearchBy = string.Empty;
-        int noSearchCriteria = 0;
         for(int i = 0; i< ddSearch.Items.Count;i++)
         {
             if ( ddSearch.Items[i].Value != "--Select--"  )
@@ -411,7 +410,6 @@ public partial class UserMaster : MyDataPage
                 {
                     SearchBy = SearchBy + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                 }
-                noSearchCriteria++;
             }
         }
 

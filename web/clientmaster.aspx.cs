@@ -325,7 +325,6 @@ public partial class ClientMaster : MyDataPage
         {
 
             string strFields = string.Empty;
-            int TotalCols = 0;
             for (int i = 0; i < ddSearch.Items.Count; i++)
             {
                 if (ddSearch.Items[i].Value != "--Select--")
@@ -338,7 +337,6 @@ public partial class ClientMaster : MyDataPage
                     {
                         strFields = strFields + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     }
-                    TotalCols = TotalCols + 1;
                 }
             }
 

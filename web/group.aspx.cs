@@ -276,7 +276,6 @@ public partial class GroupMaster : MyDataPage
        try
        {
            string strColumns = string.Empty;
-           int j = 0;
            for (int i = 0; i < ddSearch.Items.Count; i++)
            {
                if (ddSearch.Items[i].Value != "--Select--")
@@ -285,7 +284,6 @@ public partial class GroupMaster : MyDataPage
                        strColumns = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                    else
                        strColumns = strColumns + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
-                   j = j + 1;
                }
            }
            string strSQL = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + strColumns + ", STUFF((Select ','+COALESCE(Site_Name, '') FROM Group_Site  JOIN Site_Master ON Site_Master.Site_Id=Group_Site.Site_Id  where Group_Master.Group_Id=Group_Site.Group_Id FOR XML PATH ('')),1,1,'') as SITES  FROM " + TableName +" LEFT JOIN Client_Master ON Client_Master.Client_Id=Group_Master.Client_Id) " + TableName;

@@ -340,7 +340,6 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
         try
         {
             string strfields = string.Empty;
-            int Count = 0;
             for (int i = 0; i < ddSearch.Items.Count; i++)
             {
                 if (ddSearch.Items[i].Value != "--Select--")
@@ -349,7 +348,6 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
                         strfields = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     else
                         strfields = strfields + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
-                    Count++;
                 }
             }
             string sql = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, Client_Name [Client Name],Site_Name [Site Name],Field_Name [Field Name],Refill_Point [Refill Point],Crop_Name Crop,CONVERT(VARCHAR,Planting_Date,103) [Planting Date],Irrigation_Type [Irrigation Type],Soil_Type [Soil Type ] FROM " + TableName + " LEFT JOIN Site_Master ON Site_Master.Site_Id=Field_Master.Site_Id LEFT JOIN Client_Master ON Client_Master.Client_Id=Field_Master.Client_Id LEFT JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id LEFT JOIN Irrigation_Type_Master ON Irrigation_Type_Master.Irrigation_Type_Id=Field_Master.Irrigation_Type_Id LEFT JOIN Soil_Type_Master ON Soil_Type_Master.Soil_Type_Id=Field_Master.Soil_Type_Id) " + TableName;
