@@ -78,22 +78,22 @@ public class CompanySetup : MyDataPage, System.Web.SessionState.IRequiresSession
     
     public Administrator_MasterPage Master {
         get {
-            return ((Administrator_MasterPage)(base.Master));
+            return (Administrator_MasterPage)base.Master;
         }
     }
     
     protected void Page_Load(object sender, System.EventArgs e) {
         TableName = "Company_Setup";
         TableOrderBy = "Company_Name";
-        if ((base.IsPostBack == false)) {
-            base.IsAuthenticatedUser(System.IO.Path.GetFileName(System.Web.HttpContext.Current.Request.Url.AbsolutePath), System.IO.Path.GetFileNameWithoutExtension(System.Web.HttpContext.Current.Request.Url.AbsolutePath), System.Convert.ToString(this.Session["UserId"]), ref lblAddRight, ref lblEditRight, ref lblDelRight);
+        if (!IsPostBack) {
+            IsAuthenticatedUser(Path.GetFileName(HttpContext.Current.Request.Url.AbsolutePath), Path.GetFileNameWithoutExtension(HttpContext.Current.Request.Url.AbsolutePath), Convert.ToString(Session["UserId"]), ref lblAddRight, ref lblEditRight, ref lblDelRight);
             DisplayData();
         }
     }
     
     public override void DisplayData() {
         dtMain = FunctionClassObj.GetData("SELECT * FROM Company_Setup");
-        if ((dtMain.Rows.Count > 0)) {
+        if (dtMain.Rows.Count > 0) {
             lblUniqueId.Text = dtMain.Rows[0]["Company_Id"].ToString();
             Company_Name.Text = dtMain.Rows[0]["Company_Name"].ToString();
             Company_Address.Text = dtMain.Rows[0]["Company_Address"].ToString();
@@ -113,107 +113,83 @@ public class CompanySetup : MyDataPage, System.Web.SessionState.IRequiresSession
     }
     
     protected void imgBtnSave_Click(object sender, System.Web.UI.ImageClickEventArgs e) {
-        string Strsave;
-        Strsave = (((((((((((((((((((((((((((((("UPDATE " + TableName) + " SET Email_Id=\'")
-                        + Email_Id.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "User_Name = \'"))
-                        + User_Name.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "Password = \'"))
-                        + Password.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "POP3_Server = \'"))
-                        + POP3_Server.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "POP3_Port = \'"))
-                        + FunctionClassObj.StringToInt(POP3_Port.Text))
-                        + ("\'," +
-                           "SMTP_Server = \'"))
-                        + SMTP_Server.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "SMTP_Port = \'"))
-                        + FunctionClassObj.StringToInt(SMTP_Port.Text))
-                        + ("\'," +
-                           "POP3_isSSL = \'"))
-                        + POP3_isSSL.Checked)
-                        + ("\'," +
-                           "SMTP_isSSL = \'"))
-                        + SMTP_isSSL.Checked)
-                        + ("\'," +
-                           "Security_Protocol=\'"))
-                        + Security_Protocol.SelectedValue.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "Company_Name=\'"))
-                        + Company_Name.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "Company_Address=\'"))
-                        + Company_Address.Text.Replace("\'", "").Trim())
-                        + ("\'," +
-                           "Contact_No=\'"))
-                        + Contact_Number.Text.Replace("\'", "").Trim())
-                        + ("\' WHERE Company_Id = " +
-                           ""))
-                        + FunctionClassObj.StringToInt(lblUniqueId.Text.Trim())));
+        string Strsave = "UPDATE " + TableName + " SET Email_Id='"
+                        + Email_Id.Text.Replace("'", "").Trim()
+                        + "',User_Name = '"
+                        + User_Name.Text.Replace("'", "").Trim()
+                        + "',Password = '"
+                        + Password.Text.Replace("'", "").Trim()
+                        + "',POP3_Server = '"
+                        + POP3_Server.Text.Replace("'", "").Trim()
+                        + "',POP3_Port = '"
+                        + FunctionClassObj.StringToInt(POP3_Port.Text)
+                        + "',SMTP_Server = '"
+                        + SMTP_Server.Text.Replace("'", "").Trim()
+                        + "',SMTP_Port = '"
+                        + FunctionClassObj.StringToInt(SMTP_Port.Text)
+                        + "',POP3_isSSL = '"
+                        + POP3_isSSL.Checked
+                        + "',SMTP_isSSL = '"
+                        + SMTP_isSSL.Checked
+                        + "',Security_Protocol='"
+                        + Security_Protocol.SelectedValue.Replace("'", "").Trim()
+                        + "',Company_Name='"
+                        + Company_Name.Text.Replace("'", "").Trim()
+                        + "',Company_Address='"
+                        + Company_Address.Text.Replace("'", "").Trim()
+                        + "',Contact_No='"
+                        + Contact_Number.Text.Replace("'", "").Trim()
+                        + "' WHERE Company_Id = "
+                        + FunctionClassObj.StringToInt(lblUniqueId.Text.Trim());
         FunctionClassObj.ExecuteCommand(Strsave);
         Master.DisplayMessage("Record Update Sucessfully!!");
         DisplayData();
-        AddUserLog(("Company  : " +
-                    (Company_Name.Text + " Edited.")));
+        AddUserLog("Company  : " + Company_Name.Text + " Edited.");
     }
     
     protected void btnTestSettings_Click(object sender, System.EventArgs e) {
-        bool SendMailTest;
-        bool ReceiveEmailTest;
-        SendMailTest = false;
-        ReceiveEmailTest = false;
+        bool SendMailTest = false;
+        bool ReceiveEmailTest = false;
         try {
-            if (((string.IsNullOrEmpty(Email_Id.Text.Replace("\'", "").Trim()) == false)
-                        && (Email_Id.Text.Replace("\'", "").Trim() != ""))) {
-                string Company_Name;
-                string sendemailstatus;
-                Company_Name = this.Company_Name.Text;
-                sendemailstatus = FunctionClassObj.SendMail(Email_Id.Text.Replace("\'", "").Trim(), Email_Id.Text.Replace("\'", "").Trim(), (Company_Name + "Test Email"), ("This is a Test Email from " +
-                                (Company_Name + " .")), SMTP_Server.Text.Replace("\'", "").Trim(), true, User_Name.Text.Replace("\'", "").Trim(), Password.Text.Replace("\'", "").Trim(), SMTP_Port.Text.Trim().Trim(), SMTP_isSSL.Checked);
-                if (((sendemailstatus == "E-Mail has been sent successfully.")
-                            || (sendemailstatus == "EMail Queued"))) {
+            if (Email_Id.Text.Replace("'", "").Trim() != "") {
+                string companyName = Company_Name.Text;
+                string sendemailstatus = FunctionClassObj.SendMail(Email_Id.Text.Replace("'", "").Trim(), Email_Id.Text.Replace("'", "").Trim(), companyName + "Test Email", "This is a Test Email from " +
+                                companyName + " .", SMTP_Server.Text.Replace("'", "").Trim(), true, User_Name.Text.Replace("'", "").Trim(), Password.Text.Replace("'", "").Trim(), SMTP_Port.Text.Trim(), SMTP_isSSL.Checked);
+                if (sendemailstatus == "E-Mail has been sent successfully."
+                            || sendemailstatus == "EMail Queued") {
                     SendMailTest = true;
                 }
-                Pop3.Pop3MimeClient pop3MC;
-                pop3MC = new Pop3.Pop3MimeClient(0, "Test", POP3_Server.Text.Replace("\'", "").Trim(), FunctionClassObj.StringToInt(POP3_Port.Text.Trim()), POP3_isSSL.Checked, User_Name.Text.Replace("\'", "").Trim(), Password.Text.Replace("\'", "").Trim());
+                Pop3.Pop3MimeClient pop3MC = new Pop3.Pop3MimeClient(0, "Test", POP3_Server.Text.Replace("'", "").Trim(), FunctionClassObj.StringToInt(POP3_Port.Text.Trim()), POP3_isSSL.Checked, User_Name.Text.Replace("'", "").Trim(), Password.Text.Replace("'", "").Trim());
                 try {
                     pop3MC.Connect();
                 }
                 catch (System.Exception) {
                 }
-                if ((pop3MC.Pop3ConnectionState
-                            == Pop3.Pop3ConnectionStateEnum.Connected)) {
+                if (pop3MC.Pop3ConnectionState
+                            == Pop3.Pop3ConnectionStateEnum.Connected) {
                     pop3MC.Disconnect();
                     ReceiveEmailTest = true;
                 }
             }
-            if (((SendMailTest == true)
-                        && (ReceiveEmailTest != false))) {
+            if (SendMailTest && ReceiveEmailTest) {
                 Master.DisplayMessage("All tests completed successfully.");
             }
             else {
-                if (((SendMailTest == false)
-                            && (ReceiveEmailTest == false))) {
+                if (!SendMailTest && !ReceiveEmailTest) {
                     Master.DisplayError("All tests failed.Invalid configuration settings.");
                 }
                 else {
-                    if (((SendMailTest == true)
-                                && (ReceiveEmailTest == false))) {
-                        Master.DisplayError(("Incoming Mail server tests failed." + (Environment.NewLine + "Outgoing Mail Server tested ok.")));
+                    if (SendMailTest && !ReceiveEmailTest) {
+                        Master.DisplayError("Incoming Mail server tests failed." + Environment.NewLine + "Outgoing Mail Server tested ok.");
                     }
                     else {
-                        Master.DisplayError(("Incoming Mail server tested ok." + (Environment.NewLine + "Outgoing Mail Server tests failed.")));
+                        Master.DisplayError("Incoming Mail server tested ok." + Environment.NewLine + "Outgoing Mail Server tests failed.");
                     }
                 }
             }
         }
         catch (System.Exception ex) {
-            Master.DisplayError(("Error :" + ex.Message));
+            Master.DisplayError("Error :" + ex.Message);
         }
     }
 }
