@@ -92,7 +92,7 @@ public partial class DashBoardMaster : System.Web.UI.MasterPage
         string TypeName = ((Label)e.Item.FindControl("lblMain")).Text;
         // A type name containing a quote would break this filter expression, since it is not
         // escaped.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + ((Label)e.Item.FindControl("lblMain")).Text + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + TypeName + "'");
 
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();

@@ -73,8 +73,7 @@ public class Expert365 : System.Web.Services.WebService
         }
 
         dt = FunctionClassObj.GetData("SELECT Site_Name,Device_Name,bus_1_reading,bus_2_reading,bus_3_reading,bus_4_reading,latitude,longitude,REfill_Point, Convert(VARCHAR,Insertion_Date,103)+' '+Convert(VARCHAR,Insertion_Date,108) last_Update FROM Site_master  JOIN Device_Current_Data ON Device_Current_Data.Site=Site_master.Site_id JOIN Device_Master ON Device_Master.IMEI=Device_Current_Data.IMEI JOIN Field_master ON Field_master.Site_ID=Site_master.Site_id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id WHERE Group_Site.Group_Id IN (SELECT Group_ID FROM User_Group JOIN User_Master ON User_Master.User_Id=User_Group.User_Id WHERE User_Name='" + UserName.Replace("'", "''") + "')");
-        var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
-        return JSONString;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
     }
 
     [WebMethod]
@@ -87,8 +86,7 @@ public class Expert365 : System.Web.Services.WebService
         }
         dt = FunctionClassObj.GetData("SELECT Site_Name,latitude,longitude,Field_master.REfill_Point, Current_Recipes.Insertion_Date,Current_Recipes.Evapotranspiration,Current_Recipes.Temprature,Current_Recipes.RainFall, Current_Recipes.Irrigation_Amount,Current_Recipes.Irrigation_Time FROM Site_master JOIN Field_master ON Field_master.Site_ID=Site_master.Site_id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id LEFT JOIN Current_Recipes ON Current_Recipes.Site=Site_Master.Site_Id WHERE  Group_Site.Group_Id IN (SELECT Group_ID FROM User_Group JOIN User_Master ON User_Master.User_Id=User_Group.User_Id WHERE User_Name='" + UserName.Replace("'", "''") + "') ");
       
-        var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
-        return JSONString;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
     }
 
     [WebMethod]
@@ -96,8 +94,7 @@ public class Expert365 : System.Web.Services.WebService
     public string DeviceDetails(string UserName, string SiteName)
     {
         dt = FunctionClassObj.GetData("SELECT Device_Name,bus_1_Reading,bus_2_Reading,bus_3_Reading,bus_4_Reading,Field_Master.REfill_Point,Convert(VARCHAR,Insertion_Date,103)+' '+Convert(VARCHAR,Insertion_Date,108)Insertion_Date FROM Device_master  JOIN Device_Current_Data ON Device_Current_Data.IMEI=Device_master.IMEI JOIN User_Master ON User_Master.Client_Id=Device_Master.Client_Id  JOIN Site_Master ON Site_Master.Site_Id= Device_Current_Data.Site JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id where User_Name='" + UserName.Replace("'", "''") + "' AND Site_Name='" + SiteName.Replace("'", "''") + "'");
-        var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
-        return JSONString;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
     }
 
     [WebMethod]
@@ -105,8 +102,7 @@ public class Expert365 : System.Web.Services.WebService
     public string Recipes(string UserName)
     {
         dt = FunctionClassObj.GetData("SELECT Site_Name,Field_master.REfill_Point,Moisture_Content Bus_1_Reading,Current_Recipes.Insertion_Date,Current_Recipes.Evapotranspiration,Current_Recipes.Temprature,RainFall,Irrigation_Amount,Irrigation_Time,Current_Recipes.Status FROM Site_master JOIN Field_master ON Field_master.Site_ID=Site_master.Site_id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id  JOIN Current_Recipes ON Current_Recipes.Site=Site_Master.Site_Id WHERE Group_Site.Group_Id IN (SELECT Group_ID FROM User_Group JOIN User_Master ON User_Master.User_Id=User_Group.User_Id WHERE User_Name='" + UserName.Replace("'", "''") + "') ");
-        var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
-        return JSONString;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
     }
 
 
@@ -136,7 +132,6 @@ public class Expert365 : System.Web.Services.WebService
             return "Userame Required";
         }
         dt = FunctionClassObj.GetData("SELECT Device_Name,bus_1_Reading,bus_2_Reading,bus_3_Reading,bus_4_Reading,Convert(VARCHAR,Insertion_Date,103)+' '+Convert(VARCHAR,Insertion_Date,108) Insertion_Date FROM Device_Historical_Data  JOIN Device_master ON Device_Historical_Data.IMEI=Device_master.IMEI JOIN User_Master ON User_Master.Client_Id=Device_Master.Client_Id  JOIN Site_Master ON Site_Master.Site_Id= Device_Historical_Data.Site  where User_Name='" + UserName.Replace("'", "''") + "' AND Insertion_Date >='" + FunctionClassObj.DateToMDY(FromDate) +" 00:00' AND Insertion_Date<='"+ FunctionClassObj.DateToMDY(ToDate) +" 23:59:59.997' AND Site_Name='" + SiteName.Replace("'", "''") + "' ORDER BY Device_Historical_Data.Insertion_Date DESC");
-        var JSONString = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
-        return JSONString;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
     }
 }

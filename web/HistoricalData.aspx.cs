@@ -167,8 +167,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
         // The stored value is "column direction", such as "insertion_date DESC". Clicking the same
         // column flips the direction, and a new column starts ascending.
-        string sortExpression = ViewState["SortHis"].ToString();
-        string[] ORDER = sortExpression.Split(' ');
+        string[] ORDER = ViewState["SortHis"].ToString().Split(' ');
         if (ORDER[0] == e.SortExpression)
         {
             if (ORDER[1] == "ASC")

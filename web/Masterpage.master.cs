@@ -81,7 +81,7 @@ public partial class Administrator_MasterPage : System.Web.UI.MasterPage
     {
         string labeltext = ((Label)e.Item.FindControl("lblMain")).Text;
         // Depends on dtTemp already being filled by Page_Load before the repeater binds.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + ((Label)e.Item.FindControl("lblMain")).Text + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + labeltext + "'");
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();
         // The active class is added only when a menu type equals the current page's menu name.

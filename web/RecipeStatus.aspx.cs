@@ -86,9 +86,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
         // The stored expression is expected as "Column DIRECTION". Splitting on spaces puts the
         // column in arr[0] and the direction in arr[1]. The default CASE expression splits to
         // "CASE" first, so it never matches a column, and the first click always sorts ascending.
-        string lastSortExpr = ViewState["SortExpr"].ToString();
-
-        string[] arr = lastSortExpr.Split(new char[] { ' ' });
+        string[] arr = ViewState["SortExpr"].ToString().Split(new char[] { ' ' });
         if (arr[0] == e.SortExpression)// if same column sort clicked
         {
             if (arr[1] == "ASC")

@@ -77,7 +77,7 @@ public partial class ReportMasterPage : System.Web.UI.MasterPage
         string currentPAge = ((Label)e.Item.FindControl("lblMain")).Text;
         // Each section's sub-menu is the rows of dtTemp with that Menu_Type; quotes are doubled
         // for the filter expression.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + ((Label)e.Item.FindControl("lblMain")).Text.Replace("'", "''") + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + currentPAge.Replace("'", "''") + "'");
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();
         

@@ -71,8 +71,7 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
         if (!IsSortableColumn(e.SortExpression))
             return;
 
-        string sCurrentSort = ViewState["SortExpr"].ToString();
-        string[] sCurrSorting = sCurrentSort.Split(' ');
+        string[] sCurrSorting = ViewState["SortExpr"].ToString().Split(' ');
         // Clicking the current sort column flips ASC and DESC. This relies on SortExpr always
         // having the form "column DIRECTION".
         if (sCurrSorting[0] == e.SortExpression)

@@ -201,44 +201,34 @@ public partial class PostData : MyDataPage
     {
         double a = 0.013;
         double b = 23.89;
-        double Turc = 0.0;
-        Turc = a * ((b * Rs + 50) * (TempAvg)) / (15 + (TempAvg));
-        return Turc;
+        return a * ((b * Rs + 50) * (TempAvg)) / (15 + (TempAvg));
     }
 
     public static double BOM(String Latitude, String Longitude)
     {
-        double SolarRadiation;
-        SolarRadiation = clsSolarRadiation.GetSolarRadiation(Latitude, Longitude, 0);
-        return SolarRadiation;
+        return clsSolarRadiation.GetSolarRadiation(Latitude, Longitude, 0);
     }
 
     public static double TaylorMethod(double P, double Ts, double Es, double T, double Rn)
     {
         double M, Y;
-        double Taylor = 0;
         Y = (2.501 - (0.00236 * Ts));
         M = 0.0016286 * (P / Y);
         double a = (4098 * Es) / Math.Pow(237.3 + (T), 2);
-        Taylor = 1.26 * ((a * Rn) / ((a + M) * Y));
-        return Taylor;
+        return 1.26 * ((a * Rn) / ((a + M) * Y));
     }
 
     public static double CalcRn(double Tmax, double Tmin, double RH, double Rs)
     {
-        double Rln = 0;
-        Rln = (-0.09 * Tmax) + (0.203 * Tmin) - (0.101 * RH) + ((0.687 * Rs) + 3.97);
-        return Rln;
+        return (-0.09 * Tmax) + (0.203 * Tmin) - (0.101 * RH) + ((0.687 * Rs) + 3.97);
     }
 
     public static double CalcEs(double Tmin, double Tmax)
     {
-        double Es, EsT, Ff;
-        Es = 0;
+        double EsT, Ff;
         EsT = (0.6108 * (Math.Exp((17.27 * Tmin) / ((Tmin) + 237.3))));
         Ff = (0.6108 * (Math.Exp((17.27 * Tmax) / ((Tmax) + 237.3))));
-        Es = ((EsT + Ff) / 2);
-        return Es;
+        return ((EsT + Ff) / 2);
     }
     #endregion
 
