@@ -13,14 +13,14 @@ public static class clsSolarRadiation
     public static double GetSolarRadiation(string slatitude, string slongitude, int LastDay)
     {
         double dblDailyExposure = 0;
-        int IntI = 0;
+        int attempts = 0;
         try
         {
-            int intValue = 0;
+            int dayOffset = 0;
           
             if (LastDay < 0)
             {
-                intValue = LastDay;
+                dayOffset = LastDay;
                
             }
 
@@ -30,17 +30,17 @@ public static class clsSolarRadiation
             //  longitude = 112.05
             int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
             
-  string fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_dailyExposure.nc";
+  string fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_dailyExposure.nc";
             
             if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
             {
-                while (IntI < 5)
+                while (attempts < 5)
                 {
-                    if (intValue == 0)
+                    if (dayOffset == 0)
                     {
-                        intValue = -1;
+                        dayOffset = -1;
                     }
-                    fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_dailyExposure.nc";
+                    fileName = "~/DataForSolarRadiation/IDCKZSDAT0_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_dailyExposure.nc";
 
                     if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
                     {
@@ -48,20 +48,20 @@ public static class clsSolarRadiation
                     }
                     else
                     {
-                        IntI = IntI + 1;
-                        intValue = intValue + -1;
+                        attempts = attempts + 1;
+                        dayOffset = dayOffset + -1;
                     }
                 }
             }
             else
             {
-                intValue = intValue + -1;
+                dayOffset = dayOffset + -1;
             }
 
             FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
             if (info.Length < 4000000)
             {                
-               return clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
+               return clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, dayOffset);
             }
 
             DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
@@ -91,9 +91,9 @@ public static class clsSolarRadiation
                 dblDailyExposure = (double)DailyExposureData.GetValue(lat, lon - 1);
             }
 
-            if (dblDailyExposure <= 0 && IntI < 5)
+            if (dblDailyExposure <= 0 && attempts < 5)
             {
-                dblDailyExposure = clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, intValue);
+                dblDailyExposure = clsSolarRadiation.GetSolarRadiation(slatitude, slongitude, dayOffset);
             }
         }
         catch
@@ -108,13 +108,13 @@ public static class clsSolarRadiation
 
     public static double GetMinTemp(string slatitude, string slongitude, int LastDay)
     {
-        double dblDailyExposure = 0;
-        int IntI = 0;
-        int intValue = 0;
+        double dblTemperature = 0;
+        int attempts = 0;
+        int dayOffset = 0;
 
         if (LastDay < 0)
         {
-            intValue = LastDay;
+            dayOffset = LastDay;
 
         }
 
@@ -124,17 +124,17 @@ public static class clsSolarRadiation
         //  longitude = 112.05
         int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
      
-  string fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+  string fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + ".nc";
 
         if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
         {
-            while (IntI < 5)
+            while (attempts < 5)
             {
-                if (intValue == 0)
+                if (dayOffset == 0)
                 {
-                    intValue = -1;
+                    dayOffset = -1;
                 }
-                fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+                fileName = "~/DataForSolarRadiation/IDCKZNDA90_tmin_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + ".nc";
 
                 if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
                 {
@@ -142,44 +142,44 @@ public static class clsSolarRadiation
                 }
                 else
                 {
-                    IntI = IntI + 1;
-                    intValue = intValue + -1;
+                    attempts = attempts + 1;
+                    dayOffset = dayOffset + -1;
                 }
             }
         }
         else
         {
-            intValue = intValue + -1;
+            dayOffset = dayOffset + -1;
         }
 
         FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
         if (info.Length < 700000)
         {
-            return clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
+            return clsSolarRadiation.GetMinTemp(slatitude, slongitude, dayOffset);
         }
 
         DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
-        Variable DailyExposure = Data.Variables[1];
-        Array DailyExposureData = DailyExposure.GetData();
+        Variable Temperature = Data.Variables[1];
+        Array TemperatureData = Temperature.GetData();
         Data.Dispose();
 
-        dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
-        if (dblDailyExposure < 0 && IntI < 5)
+        dblTemperature = Convert.ToDouble(TemperatureData.GetValue(0, lat, lon));
+        if (dblTemperature < 0 && attempts < 5)
         {
-            dblDailyExposure = clsSolarRadiation.GetMinTemp(slatitude, slongitude, intValue);
+            dblTemperature = clsSolarRadiation.GetMinTemp(slatitude, slongitude, dayOffset);
         }
-        return dblDailyExposure;
+        return dblTemperature;
     }
 
     public static double GetMaxTemp(string slatitude, string slongitude, int LastDay)
     {
-        double dblDailyExposure = 0;
-        int IntI = 0;
-        int intValue = 0;
+        double dblTemperature = 0;
+        int attempts = 0;
+        int dayOffset = 0;
 
         if (LastDay < 0)
         {
-            intValue = LastDay;
+            dayOffset = LastDay;
 
         }
 
@@ -189,17 +189,17 @@ public static class clsSolarRadiation
         //  longitude = 112.05
         int lon = Convert.ToInt32((Convert.ToDouble(slongitude) - 112.05) / 0.05);
 
-  string fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+  string fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + ".nc";
 
         if (!File.Exists(HttpContext.Current.Server.MapPath(fileName)))
         {
-            while (IntI < 5)
+            while (attempts < 5)
             {
-                if (intValue == 0)
+                if (dayOffset == 0)
                 {
-                    intValue = -1;
+                    dayOffset = -1;
                 }
-                fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(intValue).ToString("yyyyMMdd") + ".nc";
+                fileName = "~/DataForSolarRadiation/IDCKZXDA90_tmax_mean_r005_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + "_" + System.DateTime.UtcNow.AddHours(10).AddDays(dayOffset).ToString("yyyyMMdd") + ".nc";
 
                 if (File.Exists(HttpContext.Current.Server.MapPath(fileName)))
                 {
@@ -207,32 +207,32 @@ public static class clsSolarRadiation
                 }
                 else
                 {
-                    IntI = IntI + 1;
-                    intValue = intValue + -1;
+                    attempts = attempts + 1;
+                    dayOffset = dayOffset + -1;
                 }
             }
         }
         else
         {
-            intValue = intValue + -1;
+            dayOffset = dayOffset + -1;
         }
 
         FileInfo info = new FileInfo(HttpContext.Current.Server.MapPath(fileName));
         if (info.Length < 700000)
         {
-            return clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
+            return clsSolarRadiation.GetMaxTemp(slatitude, slongitude, dayOffset);
         }
 
         DataSet Data = DataSet.Open(HttpContext.Current.Server.MapPath(fileName));
-        Variable DailyExposure = Data.Variables[1];
-        Array DailyExposureData = DailyExposure.GetData();
+        Variable Temperature = Data.Variables[1];
+        Array TemperatureData = Temperature.GetData();
         Data.Dispose();
 
-        dblDailyExposure = Convert.ToDouble(DailyExposureData.GetValue(0, lat, lon));
-        if (dblDailyExposure < 0 && IntI < 5)
+        dblTemperature = Convert.ToDouble(TemperatureData.GetValue(0, lat, lon));
+        if (dblTemperature < 0 && attempts < 5)
         {
-            dblDailyExposure = clsSolarRadiation.GetMaxTemp(slatitude, slongitude, intValue);
+            dblTemperature = clsSolarRadiation.GetMaxTemp(slatitude, slongitude, dayOffset);
         }
-        return dblDailyExposure;
+        return dblTemperature;
     }
 } 

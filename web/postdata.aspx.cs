@@ -24,7 +24,7 @@ public partial class PostData : MyDataPage
     private double TotalIrrigationOutPut;
     private double MoistureContent;
     private double RainFall;
-    private double[] Arr = new double[3];
+    private double[] EToValues = new double[3];
     private double IrrigationTime;
     #endregion
 
@@ -131,7 +131,7 @@ public partial class PostData : MyDataPage
                             {
                                 if (Convert.ToDouble(dtTemp.Rows[0]["REfill_Point"]) > MoistureContent)
                                 {
-                                    GetDeails(dtTemp);
+                                    GetDetails(dtTemp);
                                     if (FunctionClassObj.ExecuteScalar("SELECT 1 FROM Current_Recipes WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString()) <= 0)
                                     {
                                         FunctionClassObj.ExecuteCommand("INSERT INTO Current_Recipes(Insertion_Date,Moisture_Content,Refill_Point,Temprature,RainFall,Evapotranspiration,Irrigation_Amount,Irrigation_Time,Status,Site,Last_Update,dIMEI,rTmax,rTmin,rSolarRadiation)"
@@ -163,7 +163,7 @@ public partial class PostData : MyDataPage
 
                             else
                             {
-                                GetDeails(dtTemp);
+                                GetDetails(dtTemp);
                                 FunctionClassObj.ExecuteCommand("UPDATE Current_Recipes SET Moisture_Content=" + MoistureContent + ",Last_Update=DATEADD(HOUR,10,GETUTCDATE()) WHERE Site=" + dtTemp.Rows[0]["Site_Id"].ToString());
                                 #region InsertHistoryOnly
                                 FunctionClassObj.ExecuteCommand("INSERT INTO Historical_Recipes([Insertion_Date],[Moisture_Content],[Refill_Point],[Temprature],[RainFall],[Evapotranspiration],[Irrigation_Amount],[Irrigation_Time],[Status],[Site],last_update,dIMEI,rTmax,rTmin,rSolarRadiation) " +
@@ -197,7 +197,7 @@ public partial class PostData : MyDataPage
 
     #region FunctionEto
 
-    public static double TurcMathod(double Rs, double TempAvg)
+    public static double TurcMethod(double Rs, double TempAvg)
     {
         double a = 0.013;
         double b = 23.89;
@@ -232,7 +232,7 @@ public partial class PostData : MyDataPage
     }
     #endregion
 
-    public void GetDeails(DataTable dT)
+    public void GetDetails(DataTable dT)
     {
 
         GetDataFromAerisApi(dT.Rows[0]["Latitude"].ToString(), dT.Rows[0]["Longitude"].ToString());
@@ -240,12 +240,12 @@ public partial class PostData : MyDataPage
         Rs = BOM(dT.Rows[0]["Latitude"].ToString(), dT.Rows[0]["Longitude"].ToString());
         Ts = T - 1;
 
-        Arr[0] = TurcMathod(Rs, ((Tmax + Tmin) / 2));
-        Arr[1] = TaylorMethod(P, Ts, CalcEs(Tmin, Tmax), T, CalcRn(Tmax, Tmin, RH, Rs));
-        Arr[2] = 0;
-        FinalETo = Arr.Max();
+        EToValues[0] = TurcMethod(Rs, ((Tmax + Tmin) / 2));
+        EToValues[1] = TaylorMethod(P, Ts, CalcEs(Tmin, Tmax), T, CalcRn(Tmax, Tmin, RH, Rs));
+        EToValues[2] = 0;
+        FinalETo = EToValues.Max();
         //insert into Eto
-        FunctionClassObj.ExecuteCommand("insert into api_data( IMEI,[Temp],[Rh],[Pressure],[RainFall],[Tmax],[Tmin],[SolarRadiation],[TurcEto],[TaylorEto],BOMEto,[Date]) VALUES('" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + T + "," + RH + "," + P + "," + RainFall + "," + Tmax + "," + Tmin + "," + Rs + "," + Arr[0] + "," + Arr[1] + "," + Arr[2] + ",DATEADD(HOUR,10,GETUTCDATE()))");
+        FunctionClassObj.ExecuteCommand("insert into api_data( IMEI,[Temp],[Rh],[Pressure],[RainFall],[Tmax],[Tmin],[SolarRadiation],[TurcEto],[TaylorEto],BOMEto,[Date]) VALUES('" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + T + "," + RH + "," + P + "," + RainFall + "," + Tmax + "," + Tmin + "," + Rs + "," + EToValues[0] + "," + EToValues[1] + "," + EToValues[2] + ",DATEADD(HOUR,10,GETUTCDATE()))");
 
         
         IrrigationAmount = ((FinalETo * Convert.ToDouble(dT.Rows[0]["Crop_Coefficient"])) + (Convert.ToDouble(dT.Rows[0]["Total_Available_Water"]) * Convert.ToDouble(dtTemp.Rows[0]["Depletion_Factor"]) * Convert.ToDouble(dT.Rows[0]["Root_Depth"]))) * Convert.ToDouble(dT.Rows[0]["Effictiv_Area"]);
