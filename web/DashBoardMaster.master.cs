@@ -89,16 +89,16 @@ public partial class DashBoardMaster : System.Web.UI.MasterPage
 
     protected void MainRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
     {
-        string TypeName = ((Label)e.Item.FindControl("lblMain")).Text;
+        string menuType = ((Label)e.Item.FindControl("lblMain")).Text;
         // A type name containing a quote would break this filter expression, since it is not
         // escaped.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + TypeName + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + menuType + "'");
 
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();
 
         // Marks the group active only when a type name equals the page title.
-        if (TypeName == lblPageName.Text)
+        if (menuType == lblPageName.Text)
         {
             ((HtmlGenericControl)e.Item.FindControl("liControl")).Attributes.Add("class", "hasChild active");
         }

@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 
 public partial class DeviceStatus : MyDataPage
 {
-    string Sort_Direction = "Client_Name ASC";
+    string sortOrder = "Client_Name ASC";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -22,12 +22,12 @@ public partial class DeviceStatus : MyDataPage
             return;
         }
         ShowError.Visible = false;
-        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
+        sortOrder = (ViewState["SortExpr"] ?? sortOrder).ToString();
         if (!IsPostBack)
         {
             UpdateDeviceStatus();
 
-            ViewState["SortExpr"] = Sort_Direction;
+            ViewState["SortExpr"] = sortOrder;
 
             FunctionClassObj.BindDropDown(ref this.Site_Name, "SELECT Site_Id,Site_Name FROM Site_MASTER WHERE SiteIsActive=1 order by 2");
             FunctionClassObj.BindDropDown(ref this.Client_Name, "SELECT Client_Id,Client_Name FROM Client_MASTER WHERE ClientIsActive=1 order by 2");
@@ -54,11 +54,11 @@ public partial class DeviceStatus : MyDataPage
     {
         // Entries have the form "Column DIR"; clicking the same column flips the direction, and a
         // new column starts ascending.
-        string[] SortExpr = ViewState["SortExpr"].ToString().Split(' ');
+        string[] sortParts = ViewState["SortExpr"].ToString().Split(' ');
 
-        if (SortExpr[0] == e.SortExpression)
+        if (sortParts[0] == e.SortExpression)
         {
-            if (SortExpr[1] == "ASC")
+            if (sortParts[1] == "ASC")
             {
                 ViewState["SortExpr"] = e.SortExpression + " DESC";
             }
@@ -75,31 +75,31 @@ public partial class DeviceStatus : MyDataPage
 
         // The toggled sort is copied into the field because fields are rebuilt on every postback;
         // SearchData reads only the field.
-        Sort_Direction = ViewState["SortExpr"].ToString();
+        sortOrder = ViewState["SortExpr"].ToString();
 
         SearchData();
 
     }
     void SearchData()
     {
-        string SearchCommand = "";
+        string filter = "";
         // ORDER BY cannot take parameters, so an expression failing the pattern falls back to the
         // default sort.
-        string OrderBy = IsSafeSortExpression(Sort_Direction) ? Sort_Direction : "Client_Name ASC";
+        string OrderBy = IsSafeSortExpression(sortOrder) ? sortOrder : "Client_Name ASC";
 
         if (Client_Name.SelectedIndex > 0)
         {
-            SearchCommand += " AND DEVICE_MASTER.Client_ID=" + SqlText(Client_Name.SelectedValue);
+            filter += " AND DEVICE_MASTER.Client_ID=" + SqlText(Client_Name.SelectedValue);
         }
 
         if (Site_Name.SelectedIndex > 0)
         {
-            SearchCommand += " AND DEVICE_MASTER.Site_ID=" + SqlText(Site_Name.SelectedValue);
+            filter += " AND DEVICE_MASTER.Site_ID=" + SqlText(Site_Name.SelectedValue);
         }
 
         if (Device_Name.SelectedIndex > 0)
         {
-            SearchCommand += " AND DEVICE_MASTER.Device_ID=" + SqlText(Device_Name.SelectedValue);
+            filter += " AND DEVICE_MASTER.Device_ID=" + SqlText(Device_Name.SelectedValue);
         }
 
       
@@ -116,7 +116,7 @@ public partial class DeviceStatus : MyDataPage
                 + " JOIN Client_Master ON Client_Master.Client_Id=Device_Master.Client_Id "
                 + " JOIN Site_Master ON Site_Master.Site_Id=Device_Master.Site_Id "
                 + " LEFT JOIN Device_Current_Data ON Device_Current_Data.IMEI=Device_Master.IMEI "
-                + " WHERE 1=1 AND (DEVICEStatus = 0 OR DEVICEStatus IS NULL) " + SearchCommand + " ORDER BY " + OrderBy);  
+                + " WHERE 1=1 AND (DEVICEStatus = 0 OR DEVICEStatus IS NULL) " + filter + " ORDER BY " + OrderBy);  
         }
         else
         {
@@ -127,7 +127,7 @@ public partial class DeviceStatus : MyDataPage
                + " LEFT JOIN Device_Current_Data ON Device_Current_Data.IMEI=Device_Master.IMEI "
                + " JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id "
                + " WHERE 1=1 AND (DEVICEStatus = 0 OR DEVICEStatus IS NULL) AND Group_Id IN (" + Session["UserGroup"].ToString() + ") "
-               + SearchCommand + " ORDER BY " + OrderBy);
+               + filter + " ORDER BY " + OrderBy);
 
             // This count follows the filters, and a site shared by several of the user's groups
             // yields one row per group.

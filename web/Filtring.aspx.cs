@@ -52,41 +52,41 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
     {
         // The "0" seed keeps the list non-empty; a value still equal to "0" means nothing was
         // chosen. Choosing ids 3 and 7 gives "0,3,7".
-        string CollectIds = "0";
+        string clientIds = "0";
 
         foreach (ListItem li in Client_Name.Items)
         {
             // Items whose value is not a positive number are never collected.
             if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
-                CollectIds = CollectIds + "," + li.Value;
+                clientIds = clientIds + "," + li.Value;
             }
         }
 
 
-        string CollectIds1 = "0";
+        string siteIds = "0";
 
         foreach (ListItem li in Site_Name.Items)
         {
             if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
-                CollectIds1 = CollectIds1 + "," + li.Value;
+                siteIds = siteIds + "," + li.Value;
             }
         }
 
         // An empty string rather than "0" is stored, and Page_Load skips restoring empty values.
-        if (CollectIds != "0")
+        if (clientIds != "0")
         {
-            Session["MCid"] = CollectIds;
+            Session["MCid"] = clientIds;
         }
         else
         {
             Session["MCid"] = "";
         }
 
-        if (CollectIds1 != "0")
+        if (siteIds != "0")
         {
-            Session["MSid"] = CollectIds1;
+            Session["MSid"] = siteIds;
         }
         else
         {
@@ -108,18 +108,18 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
     protected void Client_Name_SelectedIndexChanged(object sender, EventArgs e)
     {
         // The "0" seed keeps the IN list valid when no client is selected.
-        string CollectIds = "0";
+        string clientIds = "0";
 
         foreach (ListItem li in Client_Name.Items)
         {
             if (FunctionClassObj.StringToInt(li.Value) > 0 && li.Selected == true)
             {
                 // The parsed integer is appended, not the raw item value.
-                CollectIds = CollectIds + "," + FunctionClassObj.StringToInt(li.Value);
+                clientIds = clientIds + "," + FunctionClassObj.StringToInt(li.Value);
             }
         }
 
-        FunctionClassObj.BindListBox(ref Site_Name, "SELECT Site_Id,Site_Name FROM Site_master WHERE Client_ID IN(" + CollectIds + ") ORDER BY 2");
+        FunctionClassObj.BindListBox(ref Site_Name, "SELECT Site_Id,Site_Name FROM Site_master WHERE Client_ID IN(" + clientIds + ") ORDER BY 2");
 
         // Auto-selection happens only when more than one item is bound, and items valued "0" are
         // never selected.

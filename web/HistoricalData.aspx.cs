@@ -48,7 +48,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
     {
     }
 
-    string Sort_Direction = "insertion_date DESC";
+    string sortOrder = "insertion_date DESC";
 
     /// <summary>
     /// Anything that is not a whole number becomes NULL, so "12" gives "12" and "abc" gives "NULL".
@@ -83,10 +83,10 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        Sort_Direction = (ViewState["SortHis"] ?? Sort_Direction).ToString();
+        sortOrder = (ViewState["SortHis"] ?? sortOrder).ToString();
         if (!IsPostBack)
         {
-            ViewState["SortHis"] = Sort_Direction;
+            ViewState["SortHis"] = sortOrder;
             FunctionClassObj.BindDropDown(ref Client_name, "SELECT CLIENT_ID,CLIENT_NAME FROM Client_master ORDER BY 2");
             // Both dates default to today at UTC+10, in dd/MM/yyyy, the same format the search
             // converts with DateToMDY.
@@ -151,7 +151,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
                                                      + condition +
                                                      " UNION SELECT Site_name,Client_Name,Device_Name,Device_Master.IMEI,Bus_1_Reading ,Bus_2_Reading,Bus_3_Reading,Bus_4_Reading,Convert(VARCHAR,insertion_date,103)+' '+Convert(VARCHAR,insertion_date,108) insertion_date_text,insertion_date FROM Device_Historical_Data " +
                                                      " JOIN Site_Master ON Site_Master.Site_Id=Device_Historical_Data.Site JOIN Client_Master ON Client_Master.Client_Id=Site_Master.Client_Id JOIN Device_Master ON Device_Master.IMEI=Device_Historical_Data.IMEI WHERE 1=1 "
-                                                     + condition + ")T1 ORDER BY " + Sort_Direction);
+                                                     + condition + ")T1 ORDER BY " + sortOrder);
         GridView1.DataBind();
 
     }
@@ -167,10 +167,10 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
         // The stored value is "column direction", such as "insertion_date DESC". Clicking the same
         // column flips the direction, and a new column starts ascending.
-        string[] ORDER = ViewState["SortHis"].ToString().Split(' ');
-        if (ORDER[0] == e.SortExpression)
+        string[] sortParts = ViewState["SortHis"].ToString().Split(' ');
+        if (sortParts[0] == e.SortExpression)
         {
-            if (ORDER[1] == "ASC")
+            if (sortParts[1] == "ASC")
             {
                 ViewState["SortHis"] = e.SortExpression + " DESC";
             }
@@ -186,7 +186,7 @@ public class HistoricalData : MyDataPage, System.Web.SessionState.IRequiresSessi
 
         // The field is reset to its initializer on every request, so it must be set from ViewState
         // before searching.
-        Sort_Direction = ViewState["SortHis"].ToString();
+        sortOrder = ViewState["SortHis"].ToString();
         SearchData();
     }
 }

@@ -299,20 +299,20 @@ public partial class IrrigationTypeMaster : MyDataPage
     {
         try
         {
-            string columnName = string.Empty;
+            string columnList = string.Empty;
             // First of all concat selected display Fields with comma in between to use in SQL Query
 
             for (int i = 0; i < ddSearch.Items.Count; i++)
             {
                 if (ddSearch.Items[i].Value != "--Select--")
                 {
-                    if (columnName == string.Empty)
-                        columnName = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
+                    if (columnList == string.Empty)
+                        columnList = ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                     else
-                        columnName = columnName + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
+                        columnList = columnList + ", " + ddSearch.Items[i].Value.Substring(1) + " [" + ddSearch.Items[i].Text + "]";
                 }
             }
-            string Query = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnName + " FROM " + TableName + ") " + TableName;
+            string Query = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnList + " FROM " + TableName + ") " + TableName;
             if (txtSearch.Text != string.Empty && ddSearch.SelectedValue != "--Select--")
             {
 

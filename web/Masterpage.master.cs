@@ -79,13 +79,13 @@ public partial class Administrator_MasterPage : System.Web.UI.MasterPage
 
     protected void MainRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
     {
-        string labeltext = ((Label)e.Item.FindControl("lblMain")).Text;
+        string menuType = ((Label)e.Item.FindControl("lblMain")).Text;
         // Depends on dtTemp already being filled by Page_Load before the repeater binds.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + labeltext + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + menuType + "'");
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();
         // The active class is added only when a menu type equals the current page's menu name.
-        if (labeltext == lblPageName.Text)
+        if (menuType == lblPageName.Text)
             ((HtmlGenericControl)e.Item.FindControl("liControl")).Attributes.Add("class", "hasChild active");
         else
             ((HtmlGenericControl)e.Item.FindControl("liControl")).Attributes.Add("class", "hasChild");

@@ -25,7 +25,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
     /// Default order ranks status as Recent=3, Caution=2 and anything else=1, with no direction, so
     /// it sorts ascending: Critical and other statuses come first, then Caution, then Recent.
     /// </summary>
-    private string Sort_Direction = "CASE WHEN Current_Recipes.Status='Recent' THEN 3 WHEN Current_Recipes.Status='Caution' THEN 2 ELSE 1 END";
+    private string sortOrder = "CASE WHEN Current_Recipes.Status='Recent' THEN 3 WHEN Current_Recipes.Status='Caution' THEN 2 ELSE 1 END";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -37,10 +37,10 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
             return;
         }
         ShowError.Visible = false;
-        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
+        sortOrder = (ViewState["SortExpr"] ?? sortOrder).ToString();
         if (!IsPostBack)
         {
-            ViewState["SortExpr"] = Sort_Direction;
+            ViewState["SortExpr"] = sortOrder;
             FunctionClassObj.BindDropDown(ref Crop_Name, "SELECT Crop_Id,Crop_Name FROM Crop_MASTER order by 2");
             FunctionClassObj.BindDropDown(ref Site_Name, "SELECT Site_Id,Site_Name FROM Site_MASTER order by 2");
             FunctionClassObj.BindDropDown(ref Client_Name, "SELECT Client_Id,Client_Name FROM Client_MASTER order by 2");
@@ -84,12 +84,12 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
     protected void GridView1_Sorting(object sender, GridViewSortEventArgs e)
     {
         // The stored expression is expected as "Column DIRECTION". Splitting on spaces puts the
-        // column in arr[0] and the direction in arr[1]. The default CASE expression splits to
+        // column in sortParts[0] and the direction in sortParts[1]. The default CASE expression splits to
         // "CASE" first, so it never matches a column, and the first click always sorts ascending.
-        string[] arr = ViewState["SortExpr"].ToString().Split(new char[] { ' ' });
-        if (arr[0] == e.SortExpression)// if same column sort clicked
+        string[] sortParts = ViewState["SortExpr"].ToString().Split(new char[] { ' ' });
+        if (sortParts[0] == e.SortExpression)// if same column sort clicked
         {
-            if (arr[1] == "ASC")
+            if (sortParts[1] == "ASC")
             {
                 ViewState["SortExpr"] = e.SortExpression + " " + "DESC";
             }
@@ -104,26 +104,26 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
         }
         // The page object is rebuilt on every request, so the field is refreshed from ViewState
         // here before the query is built.
-        Sort_Direction = ViewState["SortExpr"].ToString();
+        sortOrder = ViewState["SortExpr"].ToString();
         SearchData();
     }
 
     private void SearchData()
     {
-        string DynQuery = "";
+        string filter = "";
         // Index 0 is treated as no selection, so no filter is added for that list. The queries
         // below join no Device_Master, so client and site are matched on Site_Master.
         if (Client_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Site_Master.Client_ID=" + ToSqlId(Client_Name.SelectedValue);
+            filter += " AND Site_Master.Client_ID=" + ToSqlId(Client_Name.SelectedValue);
         }
         if (Site_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Site_Master.Site_ID=" + ToSqlId(Site_Name.SelectedValue);
+            filter += " AND Site_Master.Site_ID=" + ToSqlId(Site_Name.SelectedValue);
         }
         if (Crop_Name.SelectedIndex > 0)
         {
-            DynQuery += " AND Crop_MASTER.Crop_ID=" + ToSqlId(Crop_Name.SelectedValue);
+            filter += " AND Crop_MASTER.Crop_ID=" + ToSqlId(Crop_Name.SelectedValue);
         }
 
 
@@ -136,7 +136,7 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
             Faulty_Devices.Text = FunctionClassObj.ExecuteScalarString("SELECT COUNT(*) FROM Current_Recipes WHERE Status='Critical'");
             dtTemp = FunctionClassObj.GetData("SELECT CONVERT(VARCHAR,Insertion_Date,103)+' '+CONVERT(VARCHAR,Insertion_Date,108) GenerateTime,CONVERT(VARCHAR,Last_Update,103)+' '+CONVERT(VARCHAR,Last_Update,108)Last_Update,Field_Id,Irrigation_Amount,Irrigation_Time,Client_Name,Site_Name,Crop_Name,Convert(VARCHAR,Field_Master.REfill_Point)+'%' REfill_Point ,Convert(VARCHAR,Moisture_Content)+'%' Current_Refill_Point,Current_Recipes.Status,rTmax,rTmin,rSolarRadiation,Evapotranspiration ETo FROM Current_Recipes " +
                   " JOIN Site_Master ON Current_Recipes.Site=Site_Master.Site_Id JOIN Client_Master ON Site_Master.Client_Id=Client_Master.Client_Id " +
-                  " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE 1=1 " + DynQuery + " ORDER BY " + Sort_Direction);
+                  " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE 1=1 " + filter + " ORDER BY " + sortOrder);
             // The result is kept in ViewState so that paging can rebind without querying again.
             ViewState["dtSearchDev"] = dtTemp;
         }
@@ -146,8 +146,8 @@ public class RecipeStatus : MyDataPage, System.Web.SessionState.IRequiresSession
                 " GenerateTime,CONVERT(VARCHAR,Last_Update,103)+' '+CONVERT(VARCHAR,Last_Update,108)Last_Update,Field_Id,Irrigation_Amount,Irrigation_Time,Client_Name,Site_Name,Crop_Name,Convert(VARCHAR,Field_Master.REfill_Point)+'%' REfill_Point ,Convert(VARCHAR,Moisture_Content)+'%' Current_Refill_Point,Current_Recipes.Status,rTmax,rTmin,rSolarRadiation,Evapotranspiration ETo FROM Current_Recipes " +
                 " JOIN Site_Master ON Current_Recipes.Site=Site_Master.Site_Id JOIN Client_Master ON Site_Master.Client_Id=Client_Master.Client_Id " +
                 " JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id " +
-                " WHERE 1=1 " + DynQuery + " AND Group_Id IN (" + Session["UserGroup"].ToString() + ") " +
-                " ORDER BY " + Sort_Direction);
+                " WHERE 1=1 " + filter + " AND Group_Id IN (" + Session["UserGroup"].ToString() + ") " +
+                " ORDER BY " + sortOrder);
             ViewState["dtSearchDev"] = dtTemp;
             // This is the row count, not the critical count. It stays only when no rows are found,
             // which makes it 0.

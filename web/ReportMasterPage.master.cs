@@ -74,15 +74,15 @@ public partial class ReportMasterPage : System.Web.UI.MasterPage
 
     protected void MainRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
     {
-        string currentPAge = ((Label)e.Item.FindControl("lblMain")).Text;
+        string menuType = ((Label)e.Item.FindControl("lblMain")).Text;
         // Each section's sub-menu is the rows of dtTemp with that Menu_Type; quotes are doubled
         // for the filter expression.
-        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + currentPAge.Replace("'", "''") + "'");
+        dt = functionClassObj.FilterRecords(dtTemp, "Menu_Type='" + menuType.Replace("'", "''") + "'");
         ((Repeater)e.Item.FindControl("SubRepeater")).DataSource = dt;
         ((Repeater)e.Item.FindControl("SubRepeater")).DataBind();
         
         // The section whose name equals lblPageName gets the "active" class.
-        if(currentPAge == lblPageName.Text)
+        if(menuType == lblPageName.Text)
         {
             ((HtmlGenericControl)e.Item.FindControl("liControl")).Attributes.Add("class", "hasChild active");
         }

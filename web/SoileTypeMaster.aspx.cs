@@ -282,23 +282,23 @@ public partial class SoilTypeMaster : MyDataPage
     {
         try
         {
-            string ds1 = string.Empty;
+            string columnList = string.Empty;
             for (int j = 0; j < ddSearch.Items.Count; j++)
             {
                 if (ddSearch.Items[j].Value != "--Select--")
                 {
-                    if (ds1 == string.Empty)
+                    if (columnList == string.Empty)
                     {
-                        ds1 = ddSearch.Items[j].Value.Substring(1) + " [" + ddSearch.Items[j].Text + "]";
+                        columnList = ddSearch.Items[j].Value.Substring(1) + " [" + ddSearch.Items[j].Text + "]";
                     }
                     else
                     {
-                        ds1 = ds1 + ", " + ddSearch.Items[j].Value.Substring(1) + " [" + ddSearch.Items[j].Text + "]";
+                        columnList = columnList + ", " + ddSearch.Items[j].Value.Substring(1) + " [" + ddSearch.Items[j].Text + "]";
                     }
                 }
             }
 
-            String strexpr = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + ds1 + " FROM " + TableName + ") " + TableName;
+            String strexpr = "SELECT * FROM (SELECT row_number() OVER (ORDER BY " + TableOrderBy + ") SrNo, " + columnList + " FROM " + TableName + ") " + TableName;
             if (txtSearch.Text != string.Empty && ddSearch.SelectedValue != "--Select--")
             {
 

@@ -224,11 +224,11 @@ public partial class UserMaster : MyDataPage
                 }
                 //End
                 FunctionClassObj.ExecuteCommand("Delete FROM User_Group WHERE User_Id=" + lblUniqueId.Text);
-                foreach (ListItem lst in User_Group.Items)
+                foreach (ListItem groupItem in User_Group.Items)
                 {
-                    if (lst.Selected && lst.Value != "0")
+                    if (groupItem.Selected && groupItem.Value != "0")
                     {
-                        FunctionClassObj.ExecuteCommand("INSERT INTO User_Group (User_Id,Group_Id) VALUES(" + FunctionClassObj.StringToInt(lblUniqueId.Text) + "," + lst.Value + ")");
+                        FunctionClassObj.ExecuteCommand("INSERT INTO User_Group (User_Id,Group_Id) VALUES(" + FunctionClassObj.StringToInt(lblUniqueId.Text) + "," + groupItem.Value + ")");
                     }
                 }
                 Master.DisplayMessage("Record saved sucessfully!!");

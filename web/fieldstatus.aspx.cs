@@ -22,7 +22,7 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
     protected HtmlGenericControl ShowError;
     protected GridView GridView1;
 
-    string Sort_Direction = "Client_Name ASC";
+    string sortOrder = "Client_Name ASC";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -36,10 +36,10 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
         // The error panel is hidden on every request and shown again only when a search returns no
         // rows.
         ShowError.Visible = false;
-        Sort_Direction = (ViewState["SortExpr"] ?? Sort_Direction).ToString();
+        sortOrder = (ViewState["SortExpr"] ?? sortOrder).ToString();
         if (!IsPostBack)
         {
-            ViewState["SortExpr"] = Sort_Direction;
+            ViewState["SortExpr"] = sortOrder;
             // The status update runs before the first search so the grid and count already reflect
             // newly inactive fields.
             UpdateFieldStatus();         
@@ -71,12 +71,12 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
         if (!IsSortableColumn(e.SortExpression))
             return;
 
-        string[] sCurrSorting = ViewState["SortExpr"].ToString().Split(' ');
+        string[] sortParts = ViewState["SortExpr"].ToString().Split(' ');
         // Clicking the current sort column flips ASC and DESC. This relies on SortExpr always
         // having the form "column DIRECTION".
-        if (sCurrSorting[0] == e.SortExpression)
+        if (sortParts[0] == e.SortExpression)
         {
-            if (sCurrSorting[1] == "ASC")
+            if (sortParts[1] == "ASC")
                 ViewState["SortExpr"] = e.SortExpression + " DESC";
             else
                 ViewState["SortExpr"] = e.SortExpression + " ASC";
@@ -84,7 +84,7 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
         else
             ViewState["SortExpr"] = e.SortExpression + " ASC";
 
-        Sort_Direction = ViewState["SortExpr"].ToString();
+        sortOrder = ViewState["SortExpr"].ToString();
         SearchData();
     }
 
@@ -110,23 +110,23 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
    
     private void SearchData()
     {
-        string xFilter = "";
+        string filter = "";
 
         // Index 0 is taken as the "no filter" entry, so a filter is added only for a real
         // selection.
         if (Client_Name.SelectedIndex > 0)
         {
-            xFilter = xFilter + " AND Client_Master.Client_ID=" + SqlValue(Client_Name.SelectedValue);
+            filter = filter + " AND Client_Master.Client_ID=" + SqlValue(Client_Name.SelectedValue);
         }
 
         if (Site_Name.SelectedIndex > 0)
         {
-            xFilter = xFilter + " AND Site_Master.Site_ID=" + SqlValue(Site_Name.SelectedValue);
+            filter = filter + " AND Site_Master.Site_ID=" + SqlValue(Site_Name.SelectedValue);
         }
 
         if (Crop_Name.SelectedIndex > 0)
         {
-            xFilter = xFilter + " AND Crop_MASTER.Crop_ID=" + SqlValue(Crop_Name.SelectedValue);
+            filter = filter + " AND Crop_MASTER.Crop_ID=" + SqlValue(Crop_Name.SelectedValue);
         }
 
         // UserId "1" sees every site, and its count covers all inactive fields regardless of the
@@ -138,12 +138,12 @@ public class FieldStatus : MyDataPage, System.Web.SessionState.IRequiresSessionS
             // DaysOver is Current_Age minus Maximum_Lifecycle, with "today" taken as UTC plus 10
             // hours. A field planted 100 days ago with a lifecycle of 90 shows Current_Age 100 and
             // DaysOver 10. A negative value means the crop is still within its lifecycle.
-            ViewState["dtSearchDev"] = dtTemp = FunctionClassObj.GetData("SELECT Field_Master.Field_Id,Client_Name,Site_Name,Crop_Name,Planting_Date,Maximum_Lifecycle,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))-Maximum_Lifecycle DaysOver FROM Client_Master  JOIN Site_Master ON Site_Master.Client_Id=Client_Master.Client_Id  JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE (Field_Status IS NULL OR Field_Status=0)" + xFilter + " ORDER BY " + Sort_Direction);
+            ViewState["dtSearchDev"] = dtTemp = FunctionClassObj.GetData("SELECT Field_Master.Field_Id,Client_Name,Site_Name,Crop_Name,Planting_Date,Maximum_Lifecycle,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))-Maximum_Lifecycle DaysOver FROM Client_Master  JOIN Site_Master ON Site_Master.Client_Id=Client_Master.Client_Id  JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id WHERE (Field_Status IS NULL OR Field_Status=0)" + filter + " ORDER BY " + sortOrder);
         }
 
         else
         {
-            ViewState["dtSearchDev"] =  dtTemp = FunctionClassObj.GetData("SELECT Field_Master.Field_Id,Client_Name,Site_Name,Crop_Name,Planting_Date,Maximum_Lifecycle,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))-Maximum_Lifecycle DaysOver FROM Client_Master  JOIN Site_Master ON Site_Master.Client_Id=Client_Master.Client_Id  JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id  WHERE (Field_Status IS NULL OR Field_Status=0)" + xFilter + " AND Group_Id IN (" + Session["UserGroup"].ToString() + ") ORDER BY " + Sort_Direction);
+            ViewState["dtSearchDev"] =  dtTemp = FunctionClassObj.GetData("SELECT Field_Master.Field_Id,Client_Name,Site_Name,Crop_Name,Planting_Date,Maximum_Lifecycle,DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE())) Current_Age, DATEDIFF(DD,Planting_Date,DATEADD(HOUR,10,GETUTCDATE()))-Maximum_Lifecycle DaysOver FROM Client_Master  JOIN Site_Master ON Site_Master.Client_Id=Client_Master.Client_Id  JOIN Field_Master ON Field_Master.Site_Id=Site_Master.Site_Id JOIN Crop_Master ON Crop_Master.Crop_Id=Field_Master.Crop_Id JOIN Group_Site ON Group_Site.Site_Id=Site_Master.Site_Id  WHERE (Field_Status IS NULL OR Field_Status=0)" + filter + " AND Group_Id IN (" + Session["UserGroup"].ToString() + ") ORDER BY " + sortOrder);
             Faulty_Devices.Text =dtTemp.Rows.Count.ToString();
         }
 

@@ -140,12 +140,12 @@ public partial class GroupMaster : MyDataPage
                    AddUserLog("Group Name " + Group_Name.Text + " Saved.");
                }
                FunctionClassObj.ExecuteCommand("Delete FROM GROUP_SITE WHERE Group_Id=" + lblUniqueId.Text);
-               foreach (ListItem oItem in Group_Sites.Items)
+               foreach (ListItem siteItem in Group_Sites.Items)
                {
-                   if (oItem.Selected == true)
+                   if (siteItem.Selected == true)
                    {
-                       if (oItem.Value != "0")
-                           FunctionClassObj.ExecuteCommand("INSERT INTO GROUP_SITE (Group_Id,Site_Id) VALUES(" + FunctionClassObj.StringToInt(lblUniqueId.Text) + "," + oItem.Value + ")");
+                       if (siteItem.Value != "0")
+                           FunctionClassObj.ExecuteCommand("INSERT INTO GROUP_SITE (Group_Id,Site_Id) VALUES(" + FunctionClassObj.StringToInt(lblUniqueId.Text) + "," + siteItem.Value + ")");
                    }
                }
                
