@@ -74,12 +74,12 @@ public class CropMaster : MyDataPage, IRequiresSessionState
     protected Label lblDelRight;
     protected UpdateProgress UpdateProgress1;
 
-    protected new DefaultProfile Profile
+    protected DefaultProfile Profile
     {
         get { return (DefaultProfile)base.Context.Profile; }
     }
 
-    protected new HttpApplication ApplicationInstance
+    protected HttpApplication ApplicationInstance
     {
         get { return base.Context.ApplicationInstance; }
     }

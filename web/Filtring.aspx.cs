@@ -17,7 +17,7 @@ public class Filtring : MyDataPage, System.Web.SessionState.IRequiresSessionStat
     protected Label ErrorMessage;
     protected HtmlGenericControl ShowError;
 
-    new protected System.Web.Profile.DefaultProfile Profile
+    protected System.Web.Profile.DefaultProfile Profile
     {
         get { return (System.Web.Profile.DefaultProfile)Context.Profile; }
     }

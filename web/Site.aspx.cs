@@ -76,7 +76,7 @@ public class SiteMaster : MyDataPage, System.Web.SessionState.IRequiresSessionSt
         { return HttpContext.Current.ApplicationInstance; }
     }
 
-    public Administrator_MasterPage Master
+    public new Administrator_MasterPage Master
     {
         get
         {

@@ -30,7 +30,7 @@ public class UnAuthorize : System.Web.UI.Page, System.Web.SessionState.IRequires
 
     /// <summary>Gets the Profile property.</summary>
     /// <remarks>This property is generated because the Inherits attribute in the @ Page directive for this page contains a value other than CodeFile.</remarks>
-    protected new global::System.Web.Profile.DefaultProfile Profile
+    protected global::System.Web.Profile.DefaultProfile Profile
     {
         get
         {
@@ -40,7 +40,7 @@ public class UnAuthorize : System.Web.UI.Page, System.Web.SessionState.IRequires
 
     /// <summary>Gets the ApplicationInstance property.</summary>
     /// <remarks>This property is generated because the Inherits attribute in the @ Page directive for this page contains a value other than CodeFile.</remarks>
-    protected new global::System.Web.HttpApplication ApplicationInstance
+    protected global::System.Web.HttpApplication ApplicationInstance
     {
         get
         {

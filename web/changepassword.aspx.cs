@@ -39,7 +39,7 @@ public partial class ChangePassword : MyDataPage
         }
     }
 	
-    public Administrator_MasterPage Master
+    public new Administrator_MasterPage Master
     {
         get
         {

@@ -76,7 +76,7 @@ public class CompanySetup : MyDataPage, System.Web.SessionState.IRequiresSession
         }
     }
     
-    public Administrator_MasterPage Master {
+    public new Administrator_MasterPage Master {
         get {
             return (Administrator_MasterPage)base.Master;
         }

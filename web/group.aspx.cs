@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class GroupMaster : MyDataPage
 {
-   public Administrator_MasterPage Master
+   public new Administrator_MasterPage Master
         {
             get
             {

@@ -69,7 +69,7 @@ public class FieldMaster : MyDataPage, System.Web.SessionState.IRequiresSessionS
 
     protected HttpApplication ApplicationInstance { get { return Context.ApplicationInstance; } }
 
-    public Administrator_MasterPage Master
+    public new Administrator_MasterPage Master
     {
         get { return (Administrator_MasterPage)this.Page.Master; }
     }
