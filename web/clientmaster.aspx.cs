@@ -157,8 +157,7 @@ public partial class ClientMaster : MyDataPage
                     Master.DisplayError("Access Denied.");
                     return;
                 }
-                // CHECK-VALIDATE-THEN-SAVE-SET-DISPLAY
-                if (!SaveCheck()) //CHECK
+                if (!SaveCheck())
                 {
                     return;
                 }
@@ -203,8 +202,6 @@ public partial class ClientMaster : MyDataPage
         }
         ButtonEnableDisable(lblMode.Text);
     }
-    // MyRefresh() ENDS
-    // USER DEFINED FUNCTIONS START
     private Boolean SaveCheck()
     {
         rowId = Convert.ToInt32(lblRowId.Text);
@@ -287,8 +284,6 @@ public partial class ClientMaster : MyDataPage
     }
 
     
-    // SEARCH 
-    // Search Records Start
     protected void BtnSearch_Click(object sender, EventArgs e)
     {
         searchRecords();
@@ -318,7 +313,6 @@ public partial class ClientMaster : MyDataPage
             ClearData();
         }
     }
-    // SEARCH UDF
     public void searchRecords()
     {
         try
