@@ -75,7 +75,7 @@
                         <div>Client <asp:DropDownList ID="Client" runat="server" AutoPostBack="true" OnSelectedIndexChanged="Client_SelectedIndexChanged" /></div>
                         <div>Groups <asp:ListBox ID="User_Group" runat="server" SelectionMode="Multiple" Rows="4" /></div>
                         <div>Password <asp:TextBox ID="TxtPwd" runat="server" MaxLength="30" />
-                            <asp:Button ID="btnResetPassword" runat="server" Text="Reset Password" CausesValidation="false" OnClick="Unnamed1_Click" /></div>
+                            <asp:Button ID="btnResetPassword" runat="server" Text="Reset Password" CausesValidation="false" OnClick="btnResetPassword_Click" /></div>
                         <div>Email Id <asp:TextBox ID="Email_Id" runat="server" MaxLength="100" /></div>
                         <div>Contact No <asp:TextBox ID="Contact_No" runat="server" MaxLength="50" /></div>
                         <div>Active
@@ -97,15 +97,15 @@
                                 </asp:TemplateField>
                                 <asp:TemplateField>
                                     <HeaderTemplate><asp:CheckBox ID="chkInsertAll" runat="server" Text="Insert" AutoPostBack="true" OnCheckedChanged="chkInsertAll_CheckedChanged" /></HeaderTemplate>
-                                    <ItemTemplate><asp:CheckBox ID="Form_Insert" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Insert")) %>' AutoPostBack="true" OnCheckedChanged="CheckBox1_CheckedChanged" /></ItemTemplate>
+                                    <ItemTemplate><asp:CheckBox ID="Form_Insert" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Insert")) %>' AutoPostBack="true" OnCheckedChanged="Form_Insert_CheckedChanged" /></ItemTemplate>
                                 </asp:TemplateField>
                                 <asp:TemplateField>
                                     <HeaderTemplate><asp:CheckBox ID="chkUpdateAll" runat="server" Text="Update" AutoPostBack="true" OnCheckedChanged="chkUpdateAll_CheckedChanged" /></HeaderTemplate>
-                                    <ItemTemplate><asp:CheckBox ID="Form_Update" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Update")) %>' AutoPostBack="true" OnCheckedChanged="CheckBox2_CheckedChanged" /></ItemTemplate>
+                                    <ItemTemplate><asp:CheckBox ID="Form_Update" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Update")) %>' AutoPostBack="true" OnCheckedChanged="Form_Update_CheckedChanged" /></ItemTemplate>
                                 </asp:TemplateField>
                                 <asp:TemplateField>
                                     <HeaderTemplate><asp:CheckBox ID="chkDeleteAll" runat="server" Text="Delete" AutoPostBack="true" OnCheckedChanged="chkDeleteAll_CheckedChanged" /></HeaderTemplate>
-                                    <ItemTemplate><asp:CheckBox ID="Form_Delete" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Delete")) %>' AutoPostBack="true" OnCheckedChanged="CheckBox3_CheckedChanged" /></ItemTemplate>
+                                    <ItemTemplate><asp:CheckBox ID="Form_Delete" runat="server" Checked='<%# Convert.ToBoolean(Eval("Form_Delete")) %>' AutoPostBack="true" OnCheckedChanged="Form_Delete_CheckedChanged" /></ItemTemplate>
                                 </asp:TemplateField>
                             </Columns>
                         </asp:GridView>

@@ -632,21 +632,21 @@ public partial class UserMaster : MyDataPage
         UpdateDtWithGridView(gvRights, dtTemp);
         ViewState["dtUserRights"] = dtTemp;
     }
-    protected void CheckBox1_CheckedChanged(object sender, EventArgs e)
+    protected void Form_Insert_CheckedChanged(object sender, EventArgs e)
     {
         //Update gridview to dt
         dtTemp = (DataTable)ViewState["dtUserRights"];
         UpdateDtWithGridView(gvRights, dtTemp);
         ViewState["dtUserRights"] = dtTemp;
     }
-    protected void CheckBox2_CheckedChanged(object sender, EventArgs e)
+    protected void Form_Update_CheckedChanged(object sender, EventArgs e)
     {
         //Update gridview to dt
         dtTemp = (DataTable)ViewState["dtUserRights"];
         UpdateDtWithGridView(gvRights, dtTemp);
         ViewState["dtUserRights"] = dtTemp;
     }
-    protected void CheckBox3_CheckedChanged(object sender, EventArgs e)
+    protected void Form_Delete_CheckedChanged(object sender, EventArgs e)
     {
         //Update gridview to dt
         dtTemp = (DataTable)ViewState["dtUserRights"];
@@ -654,7 +654,7 @@ public partial class UserMaster : MyDataPage
         ViewState["dtUserRights"] = dtTemp;
     }
 
-    protected void Unnamed1_Click(object sender, EventArgs e)
+    protected void btnResetPassword_Click(object sender, EventArgs e)
     {
         FunctionClassObj.ExecuteCommand("Update User_Master Set User_Pwd = EncryptByPassPhrase('PASSPHRASE_PLACEHOLDER','"+ User_Name.Text.Trim().Replace("'","''") +"') WHERE User_ID="+ FunctionClassObj.StringToInt(lblUniqueId.Text));
         Master.DisplayMessage("Password reset sucessfully !");
