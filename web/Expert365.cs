@@ -6,7 +6,8 @@ using System.Data;
 using System.Data.SqlClient;
 
 /// <summary>
-/// Summary description for Expert365
+/// The phone app's JSON web service: sign-in, the password reminder, sites, devices, recipes and
+/// the readings' history.
 /// </summary>
 [WebService(Namespace = "http://tempuri.org/")]
 [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
@@ -14,10 +15,6 @@ public class Expert365 : System.Web.Services.WebService
 {
     FunctionClass FunctionClassObj = new FunctionClass();
     DataTable dt = new DataTable();
-    public Expert365()
-    {
-       
-    }
 
     [WebMethod]
     [System.Web.Script.Services.ScriptMethod(ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]

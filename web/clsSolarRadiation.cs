@@ -6,7 +6,8 @@ using System.IO;
 
 
 /// <summary>
-/// Summary description for clsSolarRadiation
+/// Reads the BOM's daily netCDF grids of solar exposure and minimum and maximum temperature at a
+/// latitude and longitude, going back a day at a time while a grid is missing or incomplete.
 /// </summary>
 public static class clsSolarRadiation
 {
