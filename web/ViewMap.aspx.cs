@@ -1,15 +1,15 @@
 #pragma warning disable 1591
 
 /// <summary>
-///viewmap 的类型。
+///The map page (viewmap).
 ///</summary>
 public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState {
     
     /// <summary>
-    ///Profile 属性。
+    ///Profile property.
     ///</summary>
     /// <remarks>
-    ///自动生成的属性。
+    ///Auto-generated property.
     ///</remarks>
     protected System.Web.Profile.DefaultProfile Profile {
         get {
@@ -18,10 +18,10 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
     }
     
     /// <summary>
-    ///ApplicationInstance 属性。
+    ///ApplicationInstance property.
     ///</summary>
     /// <remarks>
-    ///自动生成的属性。
+    ///Auto-generated property.
     ///</remarks>
     protected System.Web.HttpApplication ApplicationInstance {
         get {
@@ -30,90 +30,90 @@ public class ViewMap : MyDataPage, System.Web.SessionState.IRequiresSessionState
     }
 
 	/// <summary>
-	///rptMarkers 控件。
+	///rptMarkers control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.Repeater rptMarkers;
 	
 	/// <summary>
-	///Par1 控件。
+	///Par1 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par1;
 	
 	/// <summary>
-	///Par2 控件。
+	///Par2 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par2;
 	
 	/// <summary>
-	///Par3 控件。
+	///Par3 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par3;
 	
 	/// <summary>
-	///Par4 控件。
+	///Par4 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par4;
 	
 	/// <summary>
-	///Par5 控件。
+	///Par5 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par5;
 	
 	/// <summary>
-	///Par6 控件。
+	///Par6 control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.HiddenField Par6;
 	
 	/// <summary>
-	///ErrorMessage 控件。
+	///ErrorMessage control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.Label ErrorMessage;
 	
 	/// <summary>
-	///ShowError 控件。
+	///ShowError control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.HtmlControls.HtmlGenericControl ShowError;
 	
 	/// <summary>
-	///GType 控件。
+	///GType control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.RadioButtonList GType;
 	
 	/// <summary>
-	///lblView 控件。
+	///lblView control.
 	///</summary>
 	/// <remarks>
-	///自动生成的字段。
+	///Auto-generated field.
 	///</remarks>
 	protected global::System.Web.UI.WebControls.Label lblView;
 
