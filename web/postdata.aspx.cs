@@ -248,7 +248,7 @@ public partial class PostData : MyDataPage
         FunctionClassObj.ExecuteCommand("insert into api_data( IMEI,[Temp],[Rh],[Pressure],[RainFall],[Tmax],[Tmin],[SolarRadiation],[TurcEto],[TaylorEto],BOMEto,[Date]) VALUES('" + Request.QueryString["IMEI"].Replace("'", "''") + "'," + T + "," + RH + "," + P + "," + RainFall + "," + Tmax + "," + Tmin + "," + Rs + "," + EToValues[0] + "," + EToValues[1] + "," + EToValues[2] + ",DATEADD(HOUR,10,GETUTCDATE()))");
 
         
-        IrrigationAmount = ((FinalETo * Convert.ToDouble(dT.Rows[0]["Crop_Coefficient"])) + (Convert.ToDouble(dT.Rows[0]["Total_Available_Water"]) * Convert.ToDouble(dtTemp.Rows[0]["Depletion_Factor"]) * Convert.ToDouble(dT.Rows[0]["Root_Depth"]))) * Convert.ToDouble(dT.Rows[0]["Effictiv_Area"]);
+        IrrigationAmount = ((FinalETo * Convert.ToDouble(dT.Rows[0]["Crop_Coefficient"])) + (Convert.ToDouble(dT.Rows[0]["Total_Available_Water"]) * Convert.ToDouble(dT.Rows[0]["Depletion_Factor"]) * Convert.ToDouble(dT.Rows[0]["Root_Depth"]))) * Convert.ToDouble(dT.Rows[0]["Effictiv_Area"]);
         TotalIrrigationOutPut = Convert.ToDouble(dT.Rows[0]["Output_Holes"]) * Convert.ToDouble(dT.Rows[0]["Irrigation_Flow"]);
 
         IrrigationTime = (IrrigationAmount / (TotalIrrigationOutPut)) * 60;
